@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using ValroVo;
 using ValroVo.Audio;
-using ValroVo.Exception;
 using ValroVo.MEvent;
 using ValroVo.Timer;
 using ValroVo.SceneObj;

@@ -69,7 +69,7 @@ public class Boss3SkillJsonCreate : MonoBehaviour
                     var callPosition = targetPositions[line][index];
                     BSCallInfo callInfo = new BSCallInfo()
                     {
-                        type = callPosition.TryGetComponent<Image>(out var _) ? BSCallInfoType.Guard : BSCallInfoType.Monster,
+                        type = callPosition.TryGetComponent<Image>(out var _) ? BSCallInfoType.Bomb : BSCallInfoType.Soldier,
                         position = callPosition.localPosition,
                     };
                     callInfos.Add(callInfo);

@@ -3,7 +3,6 @@ using DG.Tweening;
 using ValroVo;
 using ValroVo.UI;
 using ValroVo.SceneObj;
-using ValroVo.Exception;
 using ValroVo.Audio;
 using ValroVo.Timer;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using DG.Tweening;
 using ValroVo;
 using ValroVo.UI;
@@ -468,7 +468,7 @@ public class CollectDialog : DialogBase
 				script.sprLock.gameObject.SetActive(true);
 				// A money type other than Soul or MoonCoin shows no buy button, so a locked item
 				// then has no click action.
-				if (config.moneyType == eMoneyType.Soul)
+				if (config.moneyType == eMoneyType.SoulCoin)
 				{
 					script.btnBuySoul.gameObject.SetActive(true);
 					script.textPriceSoul.text = config.price.ToString();
@@ -550,7 +550,7 @@ public class CollectDialog : DialogBase
 		else
 		{
 			script.sprLock.gameObject.SetActive(true);
-			if (config.moneyType == eMoneyType.Soul)
+			if (config.moneyType == eMoneyType.SoulCoin)
 			{
 				script.btnBuySoul.gameObject.SetActive(true);
 				script.textPriceSoul.text = config.price.ToString();

@@ -83,7 +83,7 @@ public enum EEventId
 public enum AdState
 {
     /// <summary>
-    /// Values are explicit; a new state takes 6 and Length must move up with it.
+    /// Values are explicit; a new state takes 7 and Length must move up with it.
     /// </summary>
     Skip = 0,       //跳过
     Finish = 1,     //完成
@@ -92,8 +92,9 @@ public enum AdState
     Click = 4,      //点击
 
     Show = 5,       //展示
+    Ready = 6,      //就绪
 
-    Length = 6,     //枚举长度
+    Length = 7,     //枚举长度
 }
 
 public enum EPopupType

@@ -1,11 +1,9 @@
 using DG.Tweening;
-using uTools;
 using UnityEngine;
 using UnityEngine.UI;
 using ValroVo;
 using ValroVo.UI;
-using ValroVo.UI.Views;
-using AutoConfig;
+using static AutoConfig;
 
 /// <summary>
 /// Debug panel for changing currencies, pause frame time, level unlock and ads.

@@ -1,3 +1,4 @@
+using ValroVo;
 using ValroVo.UI;
 
 public class LevelSelectCtrl : Singleton<LevelSelectCtrl>

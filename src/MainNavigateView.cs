@@ -51,8 +51,8 @@ public class MainNavigateView : ViewBase
     private GameObject btnVoiceClose;//[删除线] -Voice
 
     private bool mSetOpen = false;
-    private EventObject mMoonCoinChangeEvent = null;//月币数量改变通知
-    private EventObject mSoulCoinChangeEvent = null;//灵魂币数量改变通知
+    private EventObject mMoonCoinChangeEvent;//月币数量改变通知
+    private EventObject mSoulCoinChangeEvent;//灵魂币数量改变通知
 
     protected override void InitUI()
     {

@@ -343,15 +343,15 @@ public class MySDKManager
         private void SendRewardVideoResultToCocos(int state, params string[] errorCode)
         {
             Debug.Log(TAG + "收到Android的回调：sendRewardVideoResultToCocos" + state);
-            // The error text is forwarded only for Fail with a non-null first element. An empty
+            // The error text is handed on in every state (null when there is none). An empty
             // errorCode array throws at index 0, and a null callBack throws when invoked.
-            if (state == (int)AdState.Fail && errorCode != null && errorCode[0] != null)
+            if (state == (int)AdState.Error && errorCode != null && errorCode[0] != null)
             {
                 callBack((AdState) state, errorCode[0]);
             }
             else
             {
-                callBack((AdState) state);
+                callBack((AdState) state, errorCode);
             }
 
         }
@@ -366,13 +366,13 @@ public class MySDKManager
         {
             // Concatenating the array logs its type name, not its contents.
             Debug.Log(TAG + "收到Android的回调：sendFullVideoResultToCocos" + state + errorCode);
-            if (state == (int)AdState.Fail && errorCode != null && errorCode[0] != null)
+            if (state == (int)AdState.Error && errorCode != null && errorCode[0] != null)
             {
                 callBack((AdState) state, errorCode[0]);
             }
             else
             {
-                callBack((AdState) state);
+                callBack((AdState) state, errorCode);
             }
 
         }
@@ -385,13 +385,13 @@ public class MySDKManager
         private void SendBannerResultToCocos(int state, params string[] errorCode)
         {
             Debug.Log(TAG + "收到Android的回调：sendBannerResultToCocos" + state + errorCode);
-            if (state == (int)AdState.Fail && errorCode != null && errorCode[0] != null)
+            if (state == (int)AdState.Error && errorCode != null && errorCode[0] != null)
             {
                 callBack((AdState) state, errorCode[0]);
             }
             else
             {
-                callBack((AdState) state);
+                callBack((AdState) state, errorCode);
             }
 
         }
@@ -403,13 +403,13 @@ public class MySDKManager
         private void SendSplashResultToCocos(int state, params string[] errorCode)
         {
             Debug.Log(TAG + "收到Android的回调：sendSplashResultToCocos" + state + errorCode);
-            if (state == (int)AdState.Fail && errorCode != null && errorCode[0] != null)
+            if (state == (int)AdState.Error && errorCode != null && errorCode[0] != null)
             {
                 callBack((AdState) state, errorCode[0]);
             }
             else
             {
-                callBack((AdState) state);
+                callBack((AdState) state, errorCode);
             }
 
         }

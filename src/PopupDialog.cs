@@ -1,11 +1,9 @@
 using DG.Tweening;
-using uTools;
 using UnityEngine;
 using UnityEngine.UI;
 using ValroVo;
 using ValroVo.UI;
-using ValroVo.UI.Views;
-using AutoConfig;
+using static AutoConfig;
 using ValroVo.SceneObj;
 using ValroVo.Timer;
 using ValroVo.Utils;

@@ -74,10 +74,10 @@ public class ScrollViewListener : MonoBehaviour, IBeginDragHandler, IEndDragHand
 		Singleton<LevelSelectCtrl>.Instance.CurrentTheme--;
 		MoveTo();
 
-		// Theme index plus 2 maps to the scene event enum. Only values from theme1 to theme6 are
+		// Theme index plus 2 maps to the scene event enum. Only values from home1 to home6 are
 		// sent.
 		var theme = (DPEnterScene.EType) (Singleton<LevelSelectCtrl>.Instance.CurrentTheme + 2);
-		if (theme >= DPEnterScene.EType.theme1 && theme <= DPEnterScene.EType.theme6)
+		if (theme >= DPEnterScene.EType.home1 && theme <= DPEnterScene.EType.home6)
 			Singleton<DataPointCtrl>.Instance.SendEnterSceneEvent(theme);
 	}
 
@@ -90,7 +90,7 @@ public class ScrollViewListener : MonoBehaviour, IBeginDragHandler, IEndDragHand
 		MoveTo();
 
 		var theme = (DPEnterScene.EType) (Singleton<LevelSelectCtrl>.Instance.CurrentTheme + 2);
-		if (theme >= DPEnterScene.EType.theme1 && theme <= DPEnterScene.EType.theme6)
+		if (theme >= DPEnterScene.EType.home1 && theme <= DPEnterScene.EType.home6)
 			Singleton<DataPointCtrl>.Instance.SendEnterSceneEvent(theme);
 	}
 

@@ -1,4 +1,4 @@
-using AutoConfig;
+using static AutoConfig;
 using ValroVo;
 using ValroVo.UI;
 using UnityEngine;

@@ -1,5 +1,5 @@
 using System;
-using AutoConfig;
+using static AutoConfig;
 using ValroVo;
 using ValroVo.Audio;
 using ValroVo.MEvent;
@@ -123,7 +123,7 @@ public class SignDialog : DialogBase
                 Singleton<AudioManager>.Instance.PlaySound(ESoundName.SoulCoin);
                 
                 // 月亮币特效
-                var effectCoin = Enum.GetName(typeof(EEffectName), EEffectName.SoulCoin);
+                var effectCoin = Enum.GetName(typeof(EEffectName), EEffectName.MoonCoin);
                 if (LoadHelper.LoadRes(Global.EffectScreenDirPath, effectCoin, out GameObject obj))
                 {
                     var effect = Instantiate(obj);

@@ -4,7 +4,6 @@ using ValroVo.Timer;
 using ValroVo.UI;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
-using AutoConfig;
+using static AutoConfig;
+using ValroVo;
 using ValroVo.MEvent;
 
 public class TaskManager : Singleton<TaskManager>

@@ -1,13 +1,8 @@
 using UnityEngine;
 using ValroVo;
 using ValroVo.SceneObj;
-using UnityEngine.SceneManagement;
-using ValroVo.UISystem;
-using UnityEngine.Networking;
 using Spine.Unity;
 using Spine;
-using ValroVo.Battle;
-using ValroVo.DataTable;
 using ValroVo.Utils;
 using ValroVo.Timer;
 using DG.Tweening;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AutoConfig;
+using static AutoConfig;
 using DG.Tweening;
 using ValroVo.SceneObj;
 using ValroVo.Timer;
@@ -10,9 +10,6 @@ using ValroVo.Utils;
 using ValroVo.MEvent;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using UnityEngine.SceneManagement;
-using AdvSdk;
-using DataPoint;
 using Spine;
 
 namespace ValroVo
@@ -516,7 +513,7 @@ namespace ValroVo
 		{
 			Debug.LogFormat("{0}:CreateSummonMonster", GetType().Name);
 			// 玩家页面初始化
-			SceneSummon summon = Singleton<FightManager>.Instance.CreateSummon();
+			SceneSummon summon = (SceneSummon) Singleton<FightManager>.Instance.CreateSummon();
 			// Fixed local spawn point for the summoner near the top of the playfield.
 			summon.transform.localPosition = new Vector3(0, 680, 0);
 			summon.OnInitWaveInfo();

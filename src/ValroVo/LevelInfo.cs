@@ -1,5 +1,5 @@
 using System;
-using AutoConfig;
+using static AutoConfig;
 using UnityEngine;
 
 namespace ValroVo

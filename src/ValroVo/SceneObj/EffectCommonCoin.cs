@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using ValroVo;
 using ValroVo.SceneObj;
+using ValroVo.Utils;
 using UnityEngine.Events;
 
 namespace ValroVo.SceneObj

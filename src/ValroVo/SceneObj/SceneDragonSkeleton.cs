@@ -5,7 +5,6 @@ using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
 using ValroVo;
 using ValroVo.MEvent;
-using ValroVo.MViews;
 using ValroVo.Timer;
 using ValroVo.Utils;
 using Newtonsoft.Json;

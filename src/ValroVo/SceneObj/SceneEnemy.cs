@@ -1,8 +1,7 @@
-using AutoConfig;
+using static AutoConfig;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;
-using SimpleJSON;
 using UnityEngine;
 using ValroVo.AI;
 using ValroVo.MEvent;

@@ -354,8 +354,8 @@ namespace ValroVo.Timer
         /// </summary>
         private void ClearHandlers()
         {
-            // Rebuilds the list with only live handlers. Dead ones leave mHandlerMap and go back
-            // to the pool.
+            // Rebuilds the list with only live handlers. Dead ones leave mHandlerMap (only while
+            // they still own their key) and go back to the pool.
             var handlers = new List<TimerHandler>();
             var originHandlerArr = mHandlerList.ToArray();
             foreach (var o in originHandlerArr)
@@ -382,7 +382,7 @@ namespace ValroVo.Timer
         /// <param name="handler"></param>
         private void RecoverHandler(TimerHandler handler)
         {
-            if (mHandlerMap.ContainsKey(handler.key))
+            if (mHandlerMap.TryGetValue(handler.key, out var live) && live == handler)
             {
                 mHandlerMap.Remove(handler.key);
             }

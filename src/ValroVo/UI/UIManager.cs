@@ -96,8 +96,8 @@ namespace ValroVo.UI
 
         public bool IsInvalidUIName(EUIName uiName)
         {
-            // Valid names lie strictly between Invalid and End.
-            return uiName <= EUIName.Invalid || uiName >= EUIName.End;
+            // Valid names lie strictly between Invalid and Count.
+            return uiName <= EUIName.Invalid || uiName >= EUIName.Count;
         }
 
         /// <summary>

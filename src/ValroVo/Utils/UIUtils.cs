@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 namespace ValroVo.Utils
 {
-    public class UIUtils
+    public static class UIUtils
     {
         /// <summary>
         /// 设置按钮文本
@@ -22,7 +22,7 @@ namespace ValroVo.Utils
             textCom.text = str;
         }
         //全局抖动
-        public static void ShakeImage(Transform t)
+        public static void ShakeImage(this Transform t)
         {
             // Scales to 1.2 over 0.1 s; four yoyo loops end back at the start scale. The true flag
             // keeps it running when timeScale is 0.
