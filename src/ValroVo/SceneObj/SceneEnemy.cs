@@ -410,9 +410,11 @@ namespace ValroVo.SceneObj
                 }
 
                 Singleton<FightManager>.Instance.PlayerKillMonster(transform.localPosition);
-                // A giant waits 2000 ms for the kill animation before the usual death steps.
+                // A giant waits 2000 ms for the kill animation before the usual death steps; the
+                // touch lock PlayerKillMonster sets ends with it (nothing else releases it).
                 TimerManager.Once(eTimerName.PlayKillAni, 2000, true, (param_t) =>
                 {
+                    Singleton<GameManager>.Instance.OnReleaseTouchLimit();
                     OnDieLater(boom, darts);
                 });
             }
