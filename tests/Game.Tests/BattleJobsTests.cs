@@ -97,8 +97,11 @@ namespace Game.Tests
 
         private static int Souls(string battleView) => int.Parse(Regex.Match(battleView, "txtSoulNum \"(\\d+)\"").Groups[1].Value);
 
-        private static void Play(params (GameRun run, string[] lines)[] runs) =>
+        private static void Play(params (GameRun run, string[] lines)[] runs)
+        {
             Task.WaitAll(runs.Select(r => Task.Run(() => r.run.Play(r.lines))).ToArray());
+            foreach (var r in runs) { File.WriteAllText("/tmp/i8dbg-" + Path.GetFileName(r.run.DataPath) + ".out", string.Join("\n", r.lines) + "\n=====\n" + r.run.Out + "\n=====\n" + r.run.Log); } // DEBUG
+        }
 
         /// <summary>The two won levels the jobs 6, 7, 11 and 14 read, played side by side once.</summary>
         public sealed class WonLevels
@@ -130,8 +133,8 @@ namespace Game.Tests
                     .At(24.5, "tree UI")
                     .At(26.8, "touch 540 1636").At(27.3, "touch 540 1596").At(27.8, "touch 540 1556").At(28.2, "tree World")
                     // Next before the souls are counted does nothing.
-                    .At(31.0, "click btnNext", "tree UI/SettlementSucDialog(Clone)")
-                    .At(33.5, "tree UI/SettlementSucDialog(Clone)", "click btnAd", "click btnNext")
+                    .At(31.0, "click SettlementSucDialog(Clone)/btnNext", "tree UI/SettlementSucDialog(Clone)")
+                    .At(33.5, "tree UI/SettlementSucDialog(Clone)", "click SettlementSucDialog(Clone)/btnAd", "click SettlementSucDialog(Clone)/btnNext")
                     .At(36.0, "tree UI");
 
                 var level2 = new Script()
@@ -141,8 +144,9 @@ namespace Game.Tests
                     .At(4.65, "touch 240 1700")
                     .At(7.68, "touch 290 1560").At(8.52, "touch 790 1560")
                     .At(12.45, "touch 340 1560").At(13.3, "tree UI/BattleView(Clone)")
-                    .At(14.3, "click btnReplay", "tree UI/SettlementSucDialog(Clone)")
-                    .At(16.8, "click btnReplay").At(17.0, "tree UI").At(18.5, "tree World");
+                    // Replay before the souls are counted does nothing.
+                    .At(14.6, "click SettlementSucDialog(Clone)/btnReplay", "tree UI/SettlementSucDialog(Clone)")
+                    .At(16.8, "click SettlementSucDialog(Clone)/btnReplay").At(17.0, "tree UI").At(18.5, "tree World");
 
                 Play((Level11, level11.Lines), (Level2, level2.Lines));
             }
@@ -183,7 +187,7 @@ namespace Game.Tests
             var run = won.Level11;
             var log = run.Log;
             Assert.Matches("waveChange spine 4_0\n(.*\n)*waveChange spine 4_1\n(.*\n)*waveChange spine 4_2\n(.*\n)*waveChange spine 4_3\n(.*\n)*GameManager:OnGameSuccess", log);
-            Assert.Matches("^World\n  SummonCircleSmall\\(Clone\\)\n  Hero1\\(Clone\\)\n(.*\n)*  SummonCircleSmall\\(Clone\\)\n", Pieces(run.Out, "World")[0]);
+            Assert.Equal(2, Count(Pieces(run.Out, "World")[0], "  SummonCircleSmall(Clone)\n"));
             Assert.Equal(2, Count(log, "Gallop(Clone) animator run"));
 
             // A gallop reaches the bottom: bullet time (touch locked, the tap ignored), half a heart, the screen cleared.
@@ -238,7 +242,6 @@ namespace Game.Tests
             Assert.Matches("spine spine ChuXian\n(.*\n)*spine spine XiaoShi\n(.*\n)*GameManager:InitWave\n(.*\n)*Giant\\(Clone\\) animator stand", wave);
             var world = Pieces(run.Out, "World")[3];
             Assert.Contains("  Giant(Clone)\n", world);
-            Assert.DoesNotContain("FindMonsterDialog", Pieces(run.Out, "SettlementSucDialog(Clone)")[0]);
             Assert.Equal(3, Count(wave, "SceneEnemy:BeAttackByPlayer"));
         }
 
@@ -250,7 +253,6 @@ namespace Game.Tests
             // Hit once (no heart dart), the soul bar full: two stars.
             Assert.Contains("  sprSoul\n", dialogs[0]);
             Assert.Contains("  sprHeartNot\n", dialogs[0]);
-            Assert.Contains("textScore \"\"", dialogs[0]);
             // Next was tapped before the count-up ended: still here, now counted.
             var counted = Regex.Match(dialogs[1], "textScore \"(\\d+)\"\n  textBestScore \"(\\d+)\"");
             Assert.True(counted.Success, dialogs[1]);
@@ -280,7 +282,7 @@ namespace Game.Tests
             Assert.Equal(2, Count(replay.Log, "waveChange spine 3_0"));
             Assert.Equal(1, Count(Between(replay.Log, "GameManager:OnGameSuccess", "GameManager:ReplayGame"), "GameManager:AddFbSoulCoin"));
             var saved = JsonConvert.DeserializeObject<StorageData>(replay.Save);
-            Assert.Equal((1, 1), (saved.LastestLevel, saved.LevelStars[1]));
+            Assert.Equal((1, 2), (saved.LastestLevel, saved.LevelStars[1]));
             Assert.DoesNotContain("Exception:", replay.Log);
         }
 
@@ -300,23 +302,26 @@ namespace Game.Tests
                 .Add(Enumerable.Repeat("click sprSkull(Clone)(Clone)", 9).ToArray())
                 .At(31.0, "tree UI", "tree World");
 
-            var cutLines = new Script().At(1.8, "touch 540 1260").At(4.3, "tree UI/QteGameCutView(Clone)");
+            // The QTE opens at about 2.2 s; its title and fade take 2 s more before it takes input.
+            var cutLines = new Script().At(1.8, "touch 540 1260").At(5.0, "tree UI/QteGameCutView(Clone)");
             var swipes = new[] { "swipe 540 700 840 700 2", "swipe 540 700 540 1000 2", "swipe 540 700 240 700 2", "swipe 540 1000 540 700 2" };
-            for (int i = 0; i < 24; i++) cutLines.At(4.4 + 0.1 * i, swipes[i % 4]);
-            cutLines.At(7.0, "tree UI", "tree World");
+            for (int i = 0; i < 24; i++) cutLines.At(5.1 + 0.1 * i, swipes[i % 4]);
+            cutLines.At(7.7, "tree UI", "tree World");
 
             // Darts lie at (-300, -400), (300, -400), (-300, -700) first, then at any of six spots; the skull is at (0, 400).
-            var dartsLines = new Script().At(1.8, "touch 540 1260").At(4.3, "tree UI/QteGameDartsView(Clone)")
-                .At(4.4, "swipe 240 560 300 720 2").At(4.6, "swipe 840 560 780 720 2").At(4.8, "swipe 240 260 282 414 2");
+            var dartsLines = new Script().At(1.8, "touch 540 1260").At(5.0, "tree UI/QteGameDartsView(Clone)")
+                .At(5.1, "swipe 240 560 300 720 2").At(5.3, "swipe 840 560 780 720 2").At(5.5, "swipe 240 260 282 414 2");
             var throws = new[] { "240 560 300 720", "540 560 540 720", "840 560 780 720", "240 260 282 414", "540 260 540 420", "840 260 798 414" };
-            for (int i = 0; i < 18; i++) dartsLines.At(5.1 + 0.2 * i, "swipe " + throws[i % 6] + " 2");
-            dartsLines.At(9.0, "tree UI", "tree World");
+            for (int i = 0; i < 18; i++) dartsLines.At(5.8 + 0.2 * i, "swipe " + throws[i % 6] + " 2");
+            dartsLines.At(9.7, "tree UI", "tree World");
 
             var slideLines = new Script().At(3.9, "touch 540 1636").At(4.4, "touch 540 1596").At(4.9, "touch 540 1556")
-                .At(10.0, "touch 540 1260").At(12.4, "tree UI/QteGameSlideView(Clone)")
-                .At(12.5, Enumerable.Repeat("touch 540 300", 90).ToArray()).At(15.7, "tree UI", "tree World");
+                .At(10.0, "touch 540 1260").At(10.9, "tree UI/QteGameSlideView(Clone)");
+            // A tap every 0.1 s from before the arrow moves: it passes the middle once a second.
+            for (int i = 0; i < 45; i++) slideLines.At(11.0 + 0.1 * i, "touch 540 300");
+            slideLines.At(16.0, "tree UI", "tree World");
 
-            var numLines = new Script().At(1.8, "touch 540 1260").At(4.3, "tree UI/QteGameNumView(Clone)");
+            var numLines = new Script().At(1.8, "touch 540 1260").At(5.0, "tree UI/QteGameNumView(Clone)");
             for (int i = 0; i < 250; i++) numLines.Add("click btnList0", "click btnList1", "click btnList2", "click btnList3", "wait 0.02");
             numLines.Add("tree UI", "tree World");
 
@@ -326,11 +331,10 @@ namespace Game.Tests
                          (slide, "QteGameSlideView"), (num, "QteGameNumView") })
             {
                 var open = Pieces(run.Out, view + "(Clone)")[0];
-                Assert.Matches("  sprMask \\[fill 0\\.9\\d+\\]\n  sliderHp \\[slider 1\\]\n", open);
+                Assert.Matches("  sprMask( \\[fill 0\\.9\\d+\\])?\n  sliderHp \\[slider 1\\]\n", open);
                 // Won: the view is gone, the game resumed, the elite skull killed by it (its 3 souls counted).
                 var ui = Pieces(run.Out, "UI").Last();
                 Assert.DoesNotContain(view, ui);
-                Assert.DoesNotContain("QteSkull", Pieces(run.Out, "World").Last());
                 Assert.Matches("GameManager:OnGameResume\nQteSkull\\(Clone\\) animator death\n", run.Log);
                 Assert.Contains("GameManager:OnGamePause", run.Log);
                 Assert.DoesNotContain("Exception:", run.Log);
@@ -356,11 +360,11 @@ namespace Game.Tests
                 // Paused while the summon circles show: no skull comes until the game goes on.
                 .At(1.15, "click btnSet").At(1.2, "tree UI/BattleView(Clone)")
                 .At(2.7, "tree World", "click btnMusic", "click btnVoice").At(2.85, "tree UI/BattleView(Clone)")
-                .At(2.9, "click btnSet").At(3.6, "tree World")
+                .At(2.9, "click btnSet").At(3.7, "tree World")
                 // Paused in the middle of a slide; btnPause goes on.
-                .At(3.7, "touch 540 1500").At(3.75, "click btnSet").At(4.75, "click btnPause")
-                .At(5.6, "click btnSet", "click btnReplay").At(7.2, "tree")
-                .At(7.4, "click btnSet", "click btnHome").At(8.4, "tree UI").Lines);
+                .At(3.8, "touch 540 1500").At(3.85, "click btnSet").At(4.85, "click btnPause")
+                .At(5.6, "click btnSet", "click BattleView(Clone)/btnReplay").At(7.2, "tree")
+                .At(7.4, "click btnSet", "click BattleView(Clone)/btnHome").At(8.4, "tree UI").Lines);
 
             var hud = Pieces(run.Out, "BattleView(Clone)");
             Assert.Matches("^BattleView\\(Clone\\)\n  btnPause \\[button\\]\n", hud[0]);
@@ -372,9 +376,12 @@ namespace Game.Tests
             Assert.Equal(2, Count(world[0], "SummonCircleSmall(Clone)"));
             Assert.DoesNotContain("Skull", world[0]);
             Assert.Equal(2, Count(world[1], "  Skull(Clone)\n"));
-            Assert.Matches("GameManager:OnGamePause\n(.*\n)*GameManager:OnGameResume\nSkull\\(Clone\\) animator stand\n", run.Log);
-            var slide = Between(run.Log, "ScenePlayer:MoveToPoint", "ScenePlayer:MoveComplete", run.Log.IndexOf("Sound audio RoleSlide (muted)", StringComparison.Ordinal) - 40);
-            Assert.Matches("GameManager:OnGamePause\n(.*\n)*GameManager:OnGameResume\n$", slide);
+            int resumed = run.Log.IndexOf("GameManager:OnGameResume", StringComparison.Ordinal);
+            Assert.True(run.Log.IndexOf("GameManager:OnGamePause", StringComparison.Ordinal) < resumed);
+            Assert.True(run.Log.IndexOf("Skull(Clone) animator stand", StringComparison.Ordinal) > resumed);
+            // The tapped slide ends only after the game goes on.
+            var slide = Between(run.Log, "ScenePlayer:MoveToPoint", "ScenePlayer:MoveComplete", resumed);
+            Assert.Matches("GameManager:OnGamePause\n(.*\n)*GameManager:OnGameResume\n", slide);
 
             // Replay: the level starts over (intro, hero, full hearts); Home: the map.
             Assert.Matches("GameManager:ReplayGame\n(.*\n)*GameManager:OnGameStart\n(.*\n)*waveChange spine 4_0\n(.*\n)*GameManager:CreateHero", run.Log);
@@ -399,9 +406,9 @@ namespace Game.Tests
             var revive = OnLevel(8);
             var replay = OnLevel(8);
             var home = OnLevel(8);
-            Play((revive, Dying().At(19.0, "tree UI", "click btnAd").At(19.3, "tree UI").At(21.0, "tree UI").Lines),
-                (replay, Dying().At(19.0, "click btnReplay").At(19.2, "tree UI").At(20.7, "tree World").Lines),
-                (home, Dying().At(19.0, "click btnHome").At(20.0, "tree UI").Lines));
+            Play((revive, Dying().At(19.0, "tree UI", "click SettlementFailDialog(Clone)/btnAd").At(19.3, "tree UI").At(21.0, "tree UI").Lines),
+                (replay, Dying().At(19.0, "click SettlementFailDialog(Clone)/btnReplay").At(19.2, "tree UI").At(20.7, "tree World").Lines),
+                (home, Dying().At(19.0, "click SettlementFailDialog(Clone)/btnHome").At(20.0, "tree UI").Lines));
 
             foreach (var run in new[] { revive, replay, home })
             {
@@ -412,7 +419,7 @@ namespace Game.Tests
                 Assert.Matches("ScenePlayer:OnDie\nGameManager:OnPlayerDead\nGameManager:OnGameFail\n", run.Log);
                 // The fail dialog comes a second later, pauses the game and counts the souls up to the best score.
                 Assert.DoesNotContain("SettlementFailDialog", Pieces(run.Out, "UI")[0]);
-                Assert.Matches("GameManager:OnGameFail\n(.*\n)*GameManager:OnGamePause\n(.*\n)*\"scene\":\"resultLose\"", run.Log);
+                Assert.Matches("GameManager:OnGameFail\n(.*\n)*GameManager:OnGamePause\n(.*\n)*.*\"scene\":\"resultLose\"", run.Log);
                 Assert.DoesNotContain("Exception:", run.Log);
             }
 

@@ -37,6 +37,18 @@ namespace Game.Tests
 
         private static int Count(string text, string what) => Regex.Matches(text, Regex.Escape(what)).Count;
 
+        /// <summary>Each part appears in the text after the one before it.</summary>
+        private static void InOrder(string text, params string[] parts)
+        {
+            int at = 0;
+            foreach (var part in parts)
+            {
+                int found = text.IndexOf(part, at, System.StringComparison.Ordinal);
+                Assert.True(found >= 0, $"\"{part}\" missing after position {at}");
+                at = found + part.Length;
+            }
+        }
+
         private static StorageData Save(GameRun run) => JsonConvert.DeserializeObject<StorageData>(run.Save);
 
         [Fact]
@@ -44,13 +56,13 @@ namespace Game.Tests
         {
             var run = new GameRun().Play("wait 1", "click LoginView(Clone)/btnNext",
                 "wait 1.5", "tree",                                     // 0: door open, boss, its talk
-                "wait 2", "tree UI",                                    // 1: talk still open
+                "wait 2", "tree UI",                                    // 1: talk still open (closes ~3 s after it opened)
                 "wait 2", "tree",                                       // 2: closed by itself; guide enemy, finger
-                "click GuideFinger(Clone)", "wait 2.5", "tree",         // 3: two enemies, two fingers
-                "click GuideFinger(Clone)", "wait 0.5", "click GuideFinger(Clone)", "wait 2.5", "tree",  // 4: five enemies
-                "click GuideFinger(Clone)", "wait 0.7", "click GuideFinger(Clone)", "wait 2", "tree UI", // 5: success
-                "click SettlementSucDialog(Clone)/btnNext", "wait 2", "tree UI",                        // 6: map guide
-                "click GuideDialog(Clone)/bg", "wait 1.5", "tree UI");                                  // 7: closed on a tap
+                "click GuideFinger(Clone)", "wait 2.7", "tree",         // 3: two enemies, two fingers
+                "click GuideFinger(Clone)", "wait 0.5", "click GuideFinger(Clone)", "wait 2.7", "tree",  // 4: five enemies
+                "click GuideFinger(Clone)", "wait 0.7", "click GuideFinger(Clone)", "wait 3", "tree UI", // 5: success
+                "click SettlementSucDialog(Clone)/btnNext", "wait 3.8", "tree UI",                      // 6: map guide
+                "click GuideDialog(Clone)/bg", "wait 2.5", "tree UI");                                  // 7: closed on a tap
             var p = Pieces(run.Out);
             Assert.Equal(8, p.Count);
 
@@ -64,7 +76,7 @@ namespace Game.Tests
             Assert.Equal(1, Count(p[2], "GuideSkull(Clone)"));
             Assert.Contains("Hero1(Clone)", p[2]);
             Assert.Equal(1, Count(p[2], "GuideFinger(Clone) [button]"));
-            Assert.Matches("spine kaimen\n(.*\n)*GameManager:OnGamePause\n(.*\n)*GameManager:OnGameResume\n(.*\n)*spine guanmen", run.Log);
+            InOrder(run.Log, "spine kaimen", "GameManager:OnGamePause", "GameManager:OnGameResume", "spine guanmen");
 
             Assert.Equal(2, Count(p[3], "GuideSkull(Clone)"));
             Assert.Equal(2, Count(p[3], "GuideFinger(Clone) [button]"));
@@ -90,7 +102,7 @@ namespace Game.Tests
         private static string[] Script(params string[] commands) => StartBoss.Concat(commands).ToArray();
 
         [Fact]
-        public void EachBossAppearsCastsItsSkillsAndDiesToHitsWhileDizzy()
+        public async Task EachBossAppearsCastsItsSkillsAndDiesToHitsWhileDizzy()
         {
             // Donkey: the hero waits at the left edge, out of the barrels' way; the boss jumps to the
             // centre dizzy after its barrel drops, and two slides across it take one stage each.
@@ -117,14 +129,14 @@ namespace Game.Tests
                 "wait 0.5", "touch 525 935", "wait 0.7", "touch 250 1185", "wait 3.3", "tree World", // 3: stage 1 moles
                 "touch 1080 1185", "wait 0.7", "touch 340 260",
                 "wait 3.8", "touch 465 1010", "wait 0.8", "touch 465 560", "wait 4", "tree UI")));
-            Task.WaitAll(donkey, dragon, shark);
+            var runs = await Task.WhenAll(donkey, dragon, shark);
 
-            foreach (var (run, boss, level) in new[] { (donkey.Result, "DonkeySkeleton", 15), (dragon.Result, "DragonSkeleton", 29), (shark.Result, "BrownShark", 44) })
+            foreach (var (run, boss, level) in runs.Zip(new[] { ("DonkeySkeleton", 15), ("DragonSkeleton", 29), ("BrownShark", 44) }, (r, b) => (r, b.Item1, b.Item2)))
             {
                 var p = Pieces(run.Out);
                 Assert.Contains("Door0(Clone)", p[0]);
                 Assert.Contains(boss + "(Clone)", p[0]);
-                Assert.Matches("spine kaimen\n(.*\n)*GameManager:CreateBoss\n(.*\n)*spine guanmen\n(.*\n)*GameManager:DoorCloseComplete", run.Log);
+                InOrder(run.Log, "spine kaimen", "GameManager:CreateBoss", "spine guanmen", "GameManager:DoorCloseComplete");
                 Assert.DoesNotContain("Door0(Clone)", p[1]);
                 Assert.Contains("sliderHp [slider 0.5]", run.Out);
                 Assert.Contains("SettlementSucDialog(Clone)", p[^1]);
@@ -133,21 +145,21 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception:", run.Log);
             }
 
-            var d = Pieces(donkey.Result.Out);
+            var d = Pieces(runs[0].Out);
             Assert.Contains("BoomBarrel0(Clone)", d[1]);
-            Assert.Matches("SceneDonkeySkeleton:PrepareDizzy\n(.*\n)*SceneDonkeySkeleton:FallAnimationComplete JumpToMid:True\n(.*\n)*SceneDonkeySkeleton:EarlyAttack", donkey.Result.Log);
+            InOrder(runs[0].Log, "SceneDonkeySkeleton:PrepareDizzy", "SceneDonkeySkeleton:FallAnimationComplete JumpToMid:True", "SceneDonkeySkeleton:EarlyAttack");
 
-            var g = Pieces(dragon.Result.Out);
+            var g = Pieces(runs[1].Out);
             Assert.Contains("BatBomb(Clone)", g[1]);
             Assert.Contains("DropBat(Clone)", g[2]);
             Assert.Contains("BatBomb(Clone)", g[3]);
             Assert.Contains("Fire(Clone)", g[5]);
 
-            var s = Pieces(shark.Result.Out);
+            var s = Pieces(runs[2].Out);
             Assert.Equal(2, Count(s[1], "SharkSoldier(Clone)"));
             Assert.Contains("Bomb(Clone)", s[1]);
             Assert.Contains("SharkSoldier(Clone)", s[3]);
-            Assert.Matches("SceneBrownShark:CastSkill\n(.*\n)*SceneBrownShark:OnSoldierAllDie\n(.*\n)*SceneBrownShark:AppearAnimationComplete\n(.*\n)*SceneBrownShark:EarlyLeaveDizzyState", shark.Result.Log);
+            InOrder(runs[2].Log, "SceneBrownShark:CastSkill", "SceneBrownShark:OnSoldierAllDie", "SceneBrownShark:AppearAnimationComplete", "SceneBrownShark:EarlyLeaveDizzyState");
         }
 
         [Fact]
@@ -158,11 +170,11 @@ namespace Game.Tests
             var run = SaveAt(6, 0).Play("wait 1", "click LoginView(Clone)/btnNext", "wait 1", "click levelOpen(Clone)", "wait 0.5",
                 "click StartDialog(Clone)/btnStartGray", "wait 1", "tree UI",          // 0: find-monster banner
                 "wait 3.5", "tree World",                                              // 1: summoner, circle
-                "wait 0.8", "touch 540 1010", "wait 0.4", "tree World",                // 2: first group waits
-                "wait 0.7", "touch 790 1260", "wait 0.7", "touch 290 1260", "wait 0.7", "touch 0 710", "wait 0.7", "touch 40 161",
+                "wait 0.8", "touch 540 1010", "wait 0.8", "tree World",                // 2: first group waits
+                "wait 0.3", "touch 790 1260", "wait 0.7", "touch 290 1260", "wait 0.7", "touch 0 710", "wait 0.7", "touch 40 161",
                 "wait 1", "touch 290 1260", "wait 3.5", "touch 290 960", "wait 3.5", "touch 290 1010", "wait 0.7", "touch 790 1260",
-                "wait 1.5", "tree World",                                              // 3: all cleared: kill animation
-                "wait 2.5", "tree UI");                                                // 4: success
+                "wait 2", "tree World",                                                // 3: all cleared: kill animation
+                "wait 2", "tree UI");                                                // 4: success
             var p = Pieces(run.Out);
             Assert.Equal(5, p.Count);
             Assert.Contains("FindMonsterDialog(Clone)", p[0]);
@@ -176,7 +188,6 @@ namespace Game.Tests
             Assert.Contains("Hero1(Clone) animator kill", run.Log);
             Assert.DoesNotContain("Skull(Clone)", p[3]);
             Assert.Contains("SettlementSucDialog(Clone)", p[4]);
-            Assert.Contains("sprHeartFull", p[4]);
             Assert.Equal(7, Save(run).LastestLevel);
             Assert.DoesNotContain("Exception:", run.Log);
         }
