@@ -97,11 +97,9 @@ namespace Game.Tests
 
         private static int Souls(string battleView) => int.Parse(Regex.Match(battleView, "txtSoulNum \"(\\d+)\"").Groups[1].Value);
 
-        private static void Play(params (GameRun run, string[] lines)[] runs)
-        {
+        /// <summary>Runs side by side (each in its own player process and data folder).</summary>
+        private static void Play(params (GameRun run, string[] lines)[] runs) =>
             Task.WaitAll(runs.Select(r => Task.Run(() => r.run.Play(r.lines))).ToArray());
-            foreach (var r in runs) { File.WriteAllText("/tmp/i8dbg-" + Path.GetFileName(r.run.DataPath) + ".out", string.Join("\n", r.lines) + "\n=====\n" + r.run.Out + "\n=====\n" + r.run.Log); } // DEBUG
-        }
 
         /// <summary>The two won levels the jobs 6, 7, 11 and 14 read, played side by side once.</summary>
         public sealed class WonLevels
@@ -289,7 +287,7 @@ namespace Game.Tests
         [Fact]
         public void Job8_TheFiveQteGamesAreWonByPlayingAndATimeOutHealsTheEnemy()
         {
-            // Each of levels 1..5 opens its QTE when the first cut hits the elite skull at (0, 700).
+            // Levels 1..5 (0-based, 第2关..第6关) each open their QTE when the first cut hits the elite skull at (0, 700).
             var click = OnLevel(1); // left to time out first (20 s), then hit again and won by tapping all 13 skulls
             var cut = OnLevel(2);   // swipes right, up, left, down in turn: the wrong ones do nothing
             var darts = OnLevel(3); // each dart thrown at the skull; empty spots throw nothing
@@ -297,10 +295,11 @@ namespace Game.Tests
             var num = OnLevel(5);   // the four buttons in turn: a wrong number shuffles and starts again
 
             var clickLines = new Script(lockedFirst: true).At(1.8, "touch 540 1260").At(4.0, "tree UI/QteGameClickView(Clone)")
-                .At(28.0, "tree UI", "tree World", "touch 540 1260").At(30.6, "tree UI/QteGameClickView(Clone)")
-                .At(30.7, "click sprSkull", "click sprSkull(Clone)", "click sprSkull(Clone)", "click sprSkull(Clone)")
+                // The countdown ticks once a frame: about 22 s at 60 frames a second.
+                .At(29.0, "tree UI", "tree World", "touch 540 1260").At(31.6, "tree UI/QteGameClickView(Clone)")
+                .At(31.7, "click sprSkull", "click sprSkull(Clone)", "click sprSkull(Clone)", "click sprSkull(Clone)")
                 .Add(Enumerable.Repeat("click sprSkull(Clone)(Clone)", 9).ToArray())
-                .At(31.0, "tree UI", "tree World");
+                .At(32.0, "tree UI", "tree World");
 
             // The QTE opens at about 2.2 s; its title and fade take 2 s more before it takes input.
             var cutLines = new Script().At(1.8, "touch 540 1260").At(5.0, "tree UI/QteGameCutView(Clone)");
@@ -398,7 +397,7 @@ namespace Game.Tests
         [Fact]
         public void Job13_ALostLevelOffersOneAdReviveReplayAndHome()
         {
-            // Level 9: of the first two skulls one is cut, the other reaches the bottom line (half a heart; a tap in the
+            // Level 9 (index 8): of the first two skulls one is cut, the other reaches the bottom line (half a heart; a tap in the
             // bullet time is ignored); in the next wave the bomb is cut and its blast takes the last half.
             Script Dying() => new Script()
                 .At(2.0, "touch 290 1600").At(12.0, "tree UI/BattleView(Clone)").At(13.0, "touch 540 1260")
@@ -430,7 +429,7 @@ namespace Game.Tests
             Assert.Equal(score.Groups[1].Value, score.Groups[2].Value);
             Assert.Contains("    btnAd [button]\n    btnReplay [button]\n    btnHome [button]\n", failed);
 
-            // The ad revives once: the dialog goes, the game resumes and the next wave's banner comes.
+            // The ad revives: the dialog goes, the game resumes and the next wave's banner comes.
             Assert.Contains("rewardAdEvent {\"scene\":\"rebirth\",\"op\":\"done\"", revive.Log);
             Assert.Matches("GameManager:ReviveRole\nGameManager:OnRoleRevive\n(.*\n)*GameManager:OnGameResume\n", revive.Log);
             Assert.DoesNotContain("SettlementFailDialog", Pieces(revive.Out, "UI")[2]);
