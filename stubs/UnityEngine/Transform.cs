@@ -30,7 +30,7 @@ namespace UnityEngine
             set => mLocalScale = value;
         }
 
-        public Quaternion localRotation
+        internal Quaternion localRotation
         {
             get => Quaternion.Euler(mLocalEuler.x, mLocalEuler.y, mLocalEuler.z);
             set => mLocalEuler = value.euler;

@@ -62,25 +62,8 @@ namespace Game.Tests
         }
 
         /// <summary>A run on level <paramref name="level"/> (0-based), the levels before it passed.</summary>
-        private static GameRun OnLevel(int level)
-        {
-            var run = new GameRun();
-            Directory.CreateDirectory(run.DataPath);
-            var save = new StorageData { GuideComplete = true, CurrentLevel = level, LastestLevel = level - 1, CurrentRoleId = 1, CollectRoleInfos = { 1 } };
-            File.WriteAllText(Path.Combine(run.DataPath, "StorageData.json"), JsonConvert.SerializeObject(save));
-            return run;
-        }
+        private static GameRun OnLevel(int level) => new GameRun().WithSave(GameRun.PastTheGuide(level, level - 1));
 
-        /// <summary>The console output cut into one piece per command that printed, each starting with its root line.</summary>
-        private static List<string> Pieces(string output, string root = null)
-        {
-            var pieces = new List<string>();
-            foreach (var line in output.Split('\n'))
-                if (line.Length == 0) continue;
-                else if (line[0] != ' ') pieces.Add(line + "\n");
-                else if (pieces.Count > 0) pieces[^1] += line + "\n";
-            return root == null ? pieces : pieces.Where(p => p.StartsWith(root + "\n")).ToList();
-        }
 
         /// <summary>The part of the log from the first <paramref name="from"/> (after <paramref name="start"/>) to the
         /// next <paramref name="to"/>.</summary>
@@ -159,16 +142,16 @@ namespace Game.Tests
                 // The gallops reach the bottom line at about 7.9 s and hit the hero at about 9.4 s.
                 .At(10.0, "tree UI/BattleView(Clone)").Lines);
 
-            var pieces = Pieces(run.Out);
+            var pieces = GameRun.Pieces(run.Out);
             Assert.Equal("tree: no active object UI/StartDialog(Clone)\n", pieces[0]);
-            var dialog = Pieces(run.Out, "StartDialog(Clone)").Single();
+            var dialog = GameRun.Pieces(run.Out, "StartDialog(Clone)").Single();
             Assert.Matches("^StartDialog\\(Clone\\)\n  textLevel \"第11关\"\n  monsterPortrait\n    portrait10\n  btnStart \\[button\\]\n", dialog);
             Assert.DoesNotContain("btnAd", dialog);
             Assert.DoesNotContain("btnStartGray", dialog);
             Assert.Contains("SDK 请求激励视频: 广告已播放并看完", run.Log);
             Assert.Contains("rewardAdEvent {\"scene\":\"start\",\"op\":\"done\"", run.Log);
 
-            var hud = Pieces(run.Out, "BattleView(Clone)");
+            var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Contains("  sprShield\n", hud[0]);
             Assert.DoesNotContain("sprHeart", hud[0]);
             Assert.Contains("ScenePlayer:BeAttacked", run.Log);
@@ -185,11 +168,11 @@ namespace Game.Tests
             var run = won.Level11;
             var log = run.Log;
             Assert.Matches("waveChange spine 4_0\n(.*\n)*waveChange spine 4_1\n(.*\n)*waveChange spine 4_2\n(.*\n)*waveChange spine 4_3\n(.*\n)*GameManager:OnGameSuccess", log);
-            Assert.Equal(2, Count(Pieces(run.Out, "World")[0], "  SummonCircleSmall(Clone)\n"));
+            Assert.Equal(2, Count(GameRun.Pieces(run.Out, "World")[0], "  SummonCircleSmall(Clone)\n"));
             Assert.Equal(2, Count(log, "Gallop(Clone) animator run"));
 
             // A gallop reaches the bottom: bullet time (touch locked, the tap ignored), half a heart, the screen cleared.
-            var hud = Pieces(run.Out, "BattleView(Clone)");
+            var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Contains("  sprHeartFull\n", hud[0]);
             Assert.Contains("  sprHeartHalf\n", hud[1]);
             Assert.DoesNotContain("sprHeartFull", hud[1]);
@@ -219,7 +202,7 @@ namespace Game.Tests
             var run = won.Level11;
             var dartsWave = Between(run.Log, "waveChange spine 4_1", "waveChange spine 4_2");
             Assert.Matches("ScenePlayer:MoveToShootPoint\n(.*\n)*spine spine appear\n(.*\n)*GameManager:CreateEnemy\n(.*\n)*spine spine continued", dartsWave);
-            var world = Pieces(run.Out, "World");
+            var world = GameRun.Pieces(run.Out, "World");
             Assert.Contains("  DartsTime(Clone)\n    spine\n", world[1]);
             Assert.Equal(3, Count(world[2], "  Skull(Clone)\n"));
             Assert.Equal(3, Count(world[2], "  Kunai(Clone)\n"));
@@ -234,11 +217,11 @@ namespace Game.Tests
         public void Job11_TheFindMonsterBannerShowsThenTheWaveStarts()
         {
             var run = won.Level11;
-            var banner = Pieces(run.Out, "UI")[0];
+            var banner = GameRun.Pieces(run.Out, "UI")[0];
             Assert.Matches("  FindMonsterDialog\\(Clone\\)\n    spine\n    image\n", banner);
             var wave = Between(run.Log, "waveChange spine 4_3", "GameManager:OnGameSuccess");
             Assert.Matches("spine spine ChuXian\n(.*\n)*spine spine XiaoShi\n(.*\n)*GameManager:InitWave\n(.*\n)*Giant\\(Clone\\) animator stand", wave);
-            var world = Pieces(run.Out, "World")[3];
+            var world = GameRun.Pieces(run.Out, "World")[3];
             Assert.Contains("  Giant(Clone)\n", world);
             Assert.Equal(3, Count(wave, "SceneEnemy:BeAttackByPlayer"));
         }
@@ -247,7 +230,7 @@ namespace Game.Tests
         public void Job14_AWonLevelCountsSoulsSavesStarsAndGoesOn()
         {
             var run = won.Level11;
-            var dialogs = Pieces(run.Out, "SettlementSucDialog(Clone)");
+            var dialogs = GameRun.Pieces(run.Out, "SettlementSucDialog(Clone)");
             // Hit once (no heart dart), the soul bar full: two stars.
             Assert.Contains("  sprSoul\n", dialogs[0]);
             Assert.Contains("  sprHeartNot\n", dialogs[0]);
@@ -261,7 +244,7 @@ namespace Game.Tests
             Assert.Contains("rewardAdEvent {\"scene\":\"resultDouble\",\"op\":\"done\"", run.Log);
 
             // Next: the map scrolls and opens the next level's StartDialog by itself.
-            var map = Pieces(run.Out, "UI").Last();
+            var map = GameRun.Pieces(run.Out, "UI").Last();
             Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n(.*\n)*  StartDialog\\(Clone\\)\n    textLevel \"第12关\"\n", map);
             Assert.Contains($"txtSoulNum \"{2 * souls}\"", map);
             Assert.Contains("GameManager:LevelScrollComplete", run.Log);
@@ -271,12 +254,12 @@ namespace Game.Tests
 
             // Level 2: won after the bomb hurt the hero; Replay (once the souls are counted) starts it again.
             var replay = won.Level2;
-            Assert.Contains("  sprHeartHalf\n", Pieces(replay.Out, "BattleView(Clone)")[0]);
-            Assert.Contains("btnReplay [button]", Pieces(replay.Out, "SettlementSucDialog(Clone)")[0]);
-            var again = Pieces(replay.Out, "UI").Last();
+            Assert.Contains("  sprHeartHalf\n", GameRun.Pieces(replay.Out, "BattleView(Clone)")[0]);
+            Assert.Contains("btnReplay [button]", GameRun.Pieces(replay.Out, "SettlementSucDialog(Clone)")[0]);
+            var again = GameRun.Pieces(replay.Out, "UI").Last();
             Assert.DoesNotContain("SettlementSucDialog", again);
             Assert.Contains("  BattleView(Clone)\n", again);
-            Assert.Contains("  Hero1(Clone)\n", Pieces(replay.Out, "World").Last());
+            Assert.Contains("  Hero1(Clone)\n", GameRun.Pieces(replay.Out, "World").Last());
             Assert.Equal(2, Count(replay.Log, "waveChange spine 3_0"));
             Assert.Equal(1, Count(Between(replay.Log, "GameManager:OnGameSuccess", "GameManager:ReplayGame"), "GameManager:AddFbSoulCoin"));
             var saved = JsonConvert.DeserializeObject<StorageData>(replay.Save);
@@ -329,25 +312,25 @@ namespace Game.Tests
             foreach (var (run, view) in new[] { (click, "QteGameClickView"), (cut, "QteGameCutView"), (darts, "QteGameDartsView"),
                          (slide, "QteGameSlideView"), (num, "QteGameNumView") })
             {
-                var open = Pieces(run.Out, view + "(Clone)")[0];
+                var open = GameRun.Pieces(run.Out, view + "(Clone)")[0];
                 Assert.Matches("  sprMask( \\[fill 0\\.9\\d+\\])?\n  sliderHp \\[slider 1\\]\n", open);
                 // Won: the view is gone, the game resumed, the elite skull killed by it (its 3 souls counted).
-                var ui = Pieces(run.Out, "UI").Last();
+                var ui = GameRun.Pieces(run.Out, "UI").Last();
                 Assert.DoesNotContain(view, ui);
                 Assert.Matches("GameManager:OnGameResume\nQteSkull\\(Clone\\) animator death\n", run.Log);
                 Assert.Contains("GameManager:OnGamePause", run.Log);
                 Assert.DoesNotContain("Exception:", run.Log);
             }
             Assert.Contains("Sound audio ClickButtonOther", slide.Log);
-            Assert.Equal("tree: no active object UI/StartDialog(Clone)\n", Pieces(click.Out)[0]);
-            Assert.Contains("    Text \"", Pieces(num.Out, "QteGameNumView(Clone)")[0]);
-            Assert.Contains("  sprArrow\n", Pieces(cut.Out, "QteGameCutView(Clone)")[0]);
-            Assert.Equal(3, Count(Pieces(darts.Out, "QteGameDartsView(Clone)")[0], "sprKunai(Clone)"));
+            Assert.Equal("tree: no active object UI/StartDialog(Clone)\n", GameRun.Pieces(click.Out)[0]);
+            Assert.Contains("    Text \"", GameRun.Pieces(num.Out, "QteGameNumView(Clone)")[0]);
+            Assert.Contains("  sprArrow\n", GameRun.Pieces(cut.Out, "QteGameCutView(Clone)")[0]);
+            Assert.Equal(3, Count(GameRun.Pieces(darts.Out, "QteGameDartsView(Clone)")[0], "sprKunai(Clone)"));
 
             // Timed out: the view closed by itself with the elite skull alive and healed, so the next cut opens it again.
-            Assert.DoesNotContain("QteGameClickView", Pieces(click.Out, "UI")[0]);
-            Assert.Contains("  QteSkull(Clone)\n", Pieces(click.Out, "World")[0]);
-            Assert.Equal(2, Pieces(click.Out, "QteGameClickView(Clone)").Count);
+            Assert.DoesNotContain("QteGameClickView", GameRun.Pieces(click.Out, "UI")[0]);
+            Assert.Contains("  QteSkull(Clone)\n", GameRun.Pieces(click.Out, "World")[0]);
+            Assert.Equal(2, GameRun.Pieces(click.Out, "QteGameClickView(Clone)").Count);
             Assert.Equal(2, Count(click.Log, "GameManager:OnGameResume"));
             Assert.Single(Regex.Matches(click.Log, "QteSkull\\(Clone\\) animator death"));
         }
@@ -365,13 +348,13 @@ namespace Game.Tests
                 .At(5.6, "click btnSet", "click BattleView(Clone)/btnReplay").At(7.2, "tree")
                 .At(7.4, "click btnSet", "click BattleView(Clone)/btnHome").At(8.4, "tree UI").Lines);
 
-            var hud = Pieces(run.Out, "BattleView(Clone)");
+            var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Matches("^BattleView\\(Clone\\)\n  btnPause \\[button\\]\n", hud[0]);
             Assert.DoesNotContain("Close", hud[0]);
             Assert.Contains("  btnMusic [button]\n  btnMusicClose\n  btnVoice [button]\n  btnVoiceClose\n", hud[1]);
             Assert.Matches("Music audio mute on\nSound audio mute on\nRoleSound audio mute on\n(.*\n)*Sound audio RoleSlide \\(muted\\)", run.Log);
 
-            var world = Pieces(run.Out, "World");
+            var world = GameRun.Pieces(run.Out, "World");
             Assert.Equal(2, Count(world[0], "SummonCircleSmall(Clone)"));
             Assert.DoesNotContain("Skull", world[0]);
             Assert.Equal(2, Count(world[1], "  Skull(Clone)\n"));
@@ -384,12 +367,12 @@ namespace Game.Tests
 
             // Replay: the level starts over (intro, hero, full hearts); Home: the map.
             Assert.Matches("GameManager:ReplayGame\n(.*\n)*GameManager:OnGameStart\n(.*\n)*waveChange spine 4_0\n(.*\n)*GameManager:CreateHero", run.Log);
-            var replayed = Pieces(run.Out, "Canvas")[0];
+            var replayed = GameRun.Pieces(run.Out, "Canvas")[0];
             Assert.Contains("  BattleView(Clone)\n", replayed);
             Assert.Contains("    Hero1(Clone)\n", replayed);
             Assert.Contains("levelEvent {\"op\":\"refresh\"", run.Log);
-            Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n", Pieces(run.Out, "UI").Last());
-            Assert.DoesNotContain("BattleView", Pieces(run.Out, "UI").Last());
+            Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n", GameRun.Pieces(run.Out, "UI").Last());
+            Assert.DoesNotContain("BattleView", GameRun.Pieces(run.Out, "UI").Last());
             Assert.Contains("GameManager:ReturnMenu", run.Log);
             Assert.DoesNotContain("Exception:", run.Log);
         }
@@ -411,18 +394,18 @@ namespace Game.Tests
 
             foreach (var run in new[] { revive, replay, home })
             {
-                var hud = Pieces(run.Out, "BattleView(Clone)");
+                var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
                 Assert.Contains("  sprHeartFull\n", hud[0]);
                 Assert.Contains("  sprHeartHalf\n", hud[1]);
                 Assert.DoesNotContain("AttackEnter", Between(run.Log, "GameManager:OnTouchLimit", "GameManager:OnReleaseTouchLimit"));
                 Assert.Matches("ScenePlayer:OnDie\nGameManager:OnPlayerDead\nGameManager:OnGameFail\n", run.Log);
                 // The fail dialog comes a second later, pauses the game and counts the souls up to the best score.
-                Assert.DoesNotContain("SettlementFailDialog", Pieces(run.Out, "UI")[0]);
+                Assert.DoesNotContain("SettlementFailDialog", GameRun.Pieces(run.Out, "UI")[0]);
                 Assert.Matches("GameManager:OnGameFail\n(.*\n)*GameManager:OnGamePause\n(.*\n)*.*\"scene\":\"resultLose\"", run.Log);
                 Assert.DoesNotContain("Exception:", run.Log);
             }
 
-            var failed = Pieces(revive.Out, "UI")[1];
+            var failed = GameRun.Pieces(revive.Out, "UI")[1];
             var score = Regex.Match(failed, "  SettlementFailDialog\\(Clone\\)\n    sprDartsOne\n    textScore \"(\\d+)\"\n    textBestScore \"(\\d+)\"\n");
             Assert.True(score.Success, failed);
             Assert.True(int.Parse(score.Groups[1].Value) > 0);
@@ -432,19 +415,19 @@ namespace Game.Tests
             // The ad revives: the dialog goes, the game resumes and the next wave's banner comes.
             Assert.Contains("rewardAdEvent {\"scene\":\"rebirth\",\"op\":\"done\"", revive.Log);
             Assert.Matches("GameManager:ReviveRole\nGameManager:OnRoleRevive\n(.*\n)*GameManager:OnGameResume\n", revive.Log);
-            Assert.DoesNotContain("SettlementFailDialog", Pieces(revive.Out, "UI")[2]);
-            Assert.Contains("  FindMonsterDialog(Clone)\n", Pieces(revive.Out, "UI")[3]);
+            Assert.DoesNotContain("SettlementFailDialog", GameRun.Pieces(revive.Out, "UI")[2]);
+            Assert.Contains("  FindMonsterDialog(Clone)\n", GameRun.Pieces(revive.Out, "UI")[3]);
 
             // Replay: the level again from its intro, hearts full, souls cleared.
-            var again = Pieces(replay.Out, "UI")[1];
+            var again = GameRun.Pieces(replay.Out, "UI")[1];
             Assert.Contains("    txtSoulNum \"\"\n", again);
             Assert.Contains("    sprHeartFull\n", again);
             Assert.DoesNotContain("SettlementFailDialog", again);
             Assert.Equal(2, Count(replay.Log, "waveChange spine 5_0"));
-            Assert.Contains("  Hero1(Clone)\n", Pieces(replay.Out, "World")[0]);
+            Assert.Contains("  Hero1(Clone)\n", GameRun.Pieces(replay.Out, "World")[0]);
 
             // Home: the map.
-            var map = Pieces(home.Out, "UI")[1];
+            var map = GameRun.Pieces(home.Out, "UI")[1];
             Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n", map);
             Assert.DoesNotContain("BattleView", map);
             Assert.Contains("GameManager:ReturnMenu", home.Log);

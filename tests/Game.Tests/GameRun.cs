@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using ValroVo;
 
 namespace Game.Tests
 {
@@ -35,5 +39,29 @@ namespace Game.Tests
         }
 
         public string Save => File.ReadAllText(Path.Combine(DataPath, "StorageData.json"));
+
+        /// <summary>Starts from this save, as a player who has played before (a save object or its JSON).</summary>
+        public GameRun WithSave(object save)
+        {
+            Directory.CreateDirectory(DataPath);
+            File.WriteAllText(Path.Combine(DataPath, "StorageData.json"), save as string ?? JsonConvert.SerializeObject(save));
+            return this;
+        }
+
+        /// <summary>A save past the tutorial, with the first role.</summary>
+        public static StorageData PastTheGuide(int currentLevel, int lastestLevel) =>
+            new StorageData { GuideComplete = true, CurrentLevel = currentLevel, LastestLevel = lastestLevel, CurrentRoleId = 1, CollectRoleInfos = { 1 } };
+
+        /// <summary>The console output cut into one piece per command that printed (a tree or an error line),
+        /// only those starting with the root line when one is given.</summary>
+        public static List<string> Pieces(string output, string root = null)
+        {
+            var pieces = new List<string>();
+            foreach (var line in output.Split('\n'))
+                if (line.Length == 0) continue;
+                else if (line[0] != ' ') pieces.Add(line + "\n");
+                else if (pieces.Count > 0) pieces[^1] += line + "\n";
+            return root == null ? pieces : pieces.Where(p => p.StartsWith(root + "\n")).ToList();
+        }
     }
 }

@@ -11,15 +11,9 @@ namespace Game.Tests
     public class MenuDialogsTests
     {
         /// <summary>A save past the tutorial (so the title leads to the map), with the given changes.</summary>
-        private static GameRun WithSave(string soul, string moon, string extra = "")
-        {
-            var run = new GameRun();
-            Directory.CreateDirectory(run.DataPath);
-            File.WriteAllText(Path.Combine(run.DataPath, "StorageData.json"),
-                "{\"CurrentLevel\":1,\"LastestLevel\":1,\"GuideComplete\":true,\"CurrentRoleId\":1,\"CollectRoleInfos\":[1]," +
-                "\"LevelStars\":{\"0\":3},\"SoulCoin\":" + soul + ",\"MoonCoin\":" + moon + extra + "}");
-            return run;
-        }
+        private static GameRun WithSave(string soul, string moon, string extra = "") => new GameRun().WithSave(
+            "{\"CurrentLevel\":1,\"LastestLevel\":1,\"GuideComplete\":true,\"CurrentRoleId\":1,\"CollectRoleInfos\":[1]," +
+            "\"LevelStars\":{\"0\":3},\"SoulCoin\":" + soul + ",\"MoonCoin\":" + moon + extra + "}");
 
         /// <summary>What the last `tree` of that object printed.</summary>
         private static string Last(string output, string root) => output.Substring(output.LastIndexOf(root + "\n"));

@@ -15,27 +15,15 @@ namespace Game.Tests
         /// <summary>A run whose save is already past the tutorial: levels 0..2 passed with 3, 2 and 1 stars.</summary>
         private static GameRun PastTheGuide()
         {
-            var run = new GameRun();
-            Directory.CreateDirectory(run.DataPath);
-            var save = new StorageData
-            {
-                GuideComplete = true, CurrentLevel = 3, LastestLevel = 2, CurrentRoleId = 1, SoulCoin = 123, MoonCoin = 45,
-                CollectRoleInfos = { 1 }, LevelStars = { [0] = 3, [1] = 2, [2] = 1 },
-            };
-            File.WriteAllText(Path.Combine(run.DataPath, "StorageData.json"), JsonConvert.SerializeObject(save));
-            return run;
+            var save = GameRun.PastTheGuide(3, 2);
+            save.SoulCoin = 123;
+            save.MoonCoin = 45;
+            save.LevelStars[0] = 3;
+            save.LevelStars[1] = 2;
+            save.LevelStars[2] = 1;
+            return new GameRun().WithSave(save);
         }
 
-        /// <summary>The console output cut into one piece per command that printed (a tree or an error line).</summary>
-        private static List<string> Pieces(string output)
-        {
-            var pieces = new List<string>();
-            foreach (var line in output.Split('\n'))
-                if (line.Length == 0) continue;
-                else if (line[0] != ' ') pieces.Add(line + "\n");
-                else if (pieces.Count > 0) pieces[^1] += line + "\n";
-            return pieces;
-        }
 
         private static string[] Scenes(string log) =>
             Regex.Matches(log, "enterSceneEvent \\{\"scene\":\"(\\w+)\"").Select(m => m.Groups[1].Value).ToArray();
@@ -63,7 +51,7 @@ namespace Game.Tests
                 "drag svFrameNode 1180 0", "wait 0.4", "click btnLeft", "click btnRight", "wait 0.4",
                 "drag level 0 -600", "drag level 0 900");
 
-            var map = Pieces(run.Out)[0];
+            var map = GameRun.Pieces(run.Out)[0];
             Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n", map);
             Assert.Equal(3, Regex.Matches(map, "frameNode\\(Clone\\)\n").Count);
             Assert.Single(Regex.Matches(map, "frameNode\\(Clone\\)\n +level\n"));
@@ -79,7 +67,7 @@ namespace Game.Tests
 
             Assert.Equal(new[] { "afterLoading", "home1", "home2", "home3", "home2", "home2" }, Scenes(run.Log));
             Assert.Contains("Sound audio ThemeSlide", run.Log);
-            Assert.Single(Pieces(run.Out));
+            Assert.Single(GameRun.Pieces(run.Out));
             Assert.DoesNotContain("Exception:", run.Log);
         }
 
@@ -90,7 +78,7 @@ namespace Game.Tests
                 "click levelLock(Clone)", "wait 0.2", "tree StartDialog(Clone)",
                 "click levelOpen(Clone)", "wait 0.2", "tree StartDialog(Clone)");
 
-            var pieces = Pieces(run.Out);
+            var pieces = GameRun.Pieces(run.Out);
             Assert.Equal("tree: no active object StartDialog(Clone)\n", pieces[0]);
             Assert.Matches("^StartDialog\\(Clone\\)\n  textLevel \"第4关\"\n  monsterPortrait\n    portrait3\n", pieces[1]);
             Assert.Contains("btnStartGray [button]", pieces[1]);
@@ -104,7 +92,7 @@ namespace Game.Tests
                 "click btnMusic", "click btnVoice", "tree MainNavigateView(Clone)",
                 "click btnHome", "wait 0.2", "tree UI");
 
-            var pieces = Pieces(run.Out);
+            var pieces = GameRun.Pieces(run.Out);
             Assert.Contains("txtSoulNum \"123\"\n  txtMoonCoinNum \"45\"\n  txtDartsNum \"6\"\n", pieces[0]);
             Assert.DoesNotContain("Close", pieces[0]);
             Assert.Contains("btnMusic [button]\n  btnMusicClose\n  btnVoice [button]\n  btnVoiceClose\n", pieces[1]);
@@ -125,7 +113,7 @@ namespace Game.Tests
                 "tree bossLevelLock(Clone)", "tree GuideDialog(Clone)", "click GuideDialog(Clone)/bg", "wait 2.3");
 
             // The boss falls on theme 0's boss node and talks; closing the talk scrolls back to level 1 (2 s) and saves the guide done.
-            var pieces = Pieces(run.Out);
+            var pieces = GameRun.Pieces(run.Out);
             Assert.Matches("^bossLevelLock\\(Clone\\) \\[button\\]\n(.*\n)*  DonkeySkeleton\\(Clone\\)\n", pieces[0]);
             Assert.Contains("textTalk \"想挑战我？先去收集足够的飞镖再来吧！\"", pieces[1]);
             Assert.Contains("SceneDonkeySkeleton:GuideFall", run.Log);

@@ -16,24 +16,11 @@ namespace Game.Tests
         /// <summary>A run whose save is past the tutorial with levels up to <paramref name="lastest"/> passed.</summary>
         private static GameRun SaveAt(int lastest, int levelsWithThreeStars)
         {
-            var run = new GameRun();
-            Directory.CreateDirectory(run.DataPath);
-            var save = new StorageData { GuideComplete = true, CurrentLevel = lastest, LastestLevel = lastest, CurrentRoleId = 1, CollectRoleInfos = { 1 } };
+            var save = GameRun.PastTheGuide(lastest, lastest);
             for (int i = 0; i < levelsWithThreeStars; i++) save.LevelStars[i] = 3;
-            File.WriteAllText(Path.Combine(run.DataPath, "StorageData.json"), JsonConvert.SerializeObject(save));
-            return run;
+            return new GameRun().WithSave(save);
         }
 
-        /// <summary>The console output cut into one piece per command that printed.</summary>
-        private static List<string> Pieces(string output)
-        {
-            var pieces = new List<string>();
-            foreach (var line in output.Split('\n'))
-                if (line.Length == 0) continue;
-                else if (line[0] != ' ') pieces.Add(line + "\n");
-                else if (pieces.Count > 0) pieces[^1] += line + "\n";
-            return pieces;
-        }
 
         private static int Count(string text, string what) => Regex.Matches(text, Regex.Escape(what)).Count;
 
@@ -63,7 +50,7 @@ namespace Game.Tests
                 "click GuideFinger(Clone)", "wait 0.7", "click GuideFinger(Clone)", "wait 3", "tree UI", // 5: success
                 "click SettlementSucDialog(Clone)/btnNext", "wait 3.8", "tree UI",                      // 6: map guide
                 "click GuideDialog(Clone)/bg", "wait 2.5", "tree UI");                                  // 7: closed on a tap
-            var p = Pieces(run.Out);
+            var p = GameRun.Pieces(run.Out);
             Assert.Equal(8, p.Count);
 
             Assert.Contains("Door0(Clone)", p[0]);
@@ -133,7 +120,7 @@ namespace Game.Tests
 
             foreach (var (run, boss, level) in runs.Zip(new[] { ("DonkeySkeleton", 15), ("DragonSkeleton", 29), ("BrownShark", 44) }, (r, b) => (r, b.Item1, b.Item2)))
             {
-                var p = Pieces(run.Out);
+                var p = GameRun.Pieces(run.Out);
                 Assert.Contains("Door0(Clone)", p[0]);
                 Assert.Contains(boss + "(Clone)", p[0]);
                 InOrder(run.Log, "spine kaimen", "GameManager:CreateBoss", "spine guanmen", "GameManager:DoorCloseComplete");
@@ -145,17 +132,17 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception:", run.Log);
             }
 
-            var d = Pieces(runs[0].Out);
+            var d = GameRun.Pieces(runs[0].Out);
             Assert.Contains("BoomBarrel0(Clone)", d[1]);
             InOrder(runs[0].Log, "SceneDonkeySkeleton:PrepareDizzy", "SceneDonkeySkeleton:FallAnimationComplete JumpToMid:True", "SceneDonkeySkeleton:EarlyAttack");
 
-            var g = Pieces(runs[1].Out);
+            var g = GameRun.Pieces(runs[1].Out);
             Assert.Contains("BatBomb(Clone)", g[1]);
             Assert.Contains("DropBat(Clone)", g[2]);
             Assert.Contains("BatBomb(Clone)", g[3]);
             Assert.Contains("Fire(Clone)", g[5]);
 
-            var s = Pieces(runs[2].Out);
+            var s = GameRun.Pieces(runs[2].Out);
             Assert.Equal(2, Count(s[1], "SharkSoldier(Clone)"));
             Assert.Contains("Bomb(Clone)", s[1]);
             Assert.Contains("SharkSoldier(Clone)", s[3]);
@@ -175,7 +162,7 @@ namespace Game.Tests
                 "wait 1", "touch 290 1260", "wait 3.5", "touch 290 960", "wait 3.5", "touch 290 1010", "wait 0.7", "touch 790 1260",
                 "wait 2", "tree World",                                                // 3: all cleared: kill animation
                 "wait 2", "tree UI");                                                // 4: success
-            var p = Pieces(run.Out);
+            var p = GameRun.Pieces(run.Out);
             Assert.Equal(5, p.Count);
             Assert.Contains("FindMonsterDialog(Clone)", p[0]);
             Assert.Contains("Summoner(Clone)", p[1]);
