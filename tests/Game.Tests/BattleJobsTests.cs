@@ -76,8 +76,6 @@ namespace Game.Tests
             return log.Substring(a, b - a);
         }
 
-        private static int Count(string text, string what) => Regex.Matches(text, Regex.Escape(what)).Count;
-
         private static int Souls(string battleView) => int.Parse(Regex.Match(battleView, "txtSoulNum \"(\\d+)\"").Groups[1].Value);
 
         /// <summary>Runs side by side (each in its own player process and data folder).</summary>
@@ -168,8 +166,8 @@ namespace Game.Tests
             var run = won.Level11;
             var log = run.Log;
             Assert.Matches("waveChange spine 4_0\n(.*\n)*waveChange spine 4_1\n(.*\n)*waveChange spine 4_2\n(.*\n)*waveChange spine 4_3\n(.*\n)*GameManager:OnGameSuccess", log);
-            Assert.Equal(2, Count(GameRun.Pieces(run.Out, "World")[0], "  SummonCircleSmall(Clone)\n"));
-            Assert.Equal(2, Count(log, "Gallop(Clone) animator run"));
+            Assert.Equal(2, GameRun.Count(GameRun.Pieces(run.Out, "World")[0], "  SummonCircleSmall(Clone)\n"));
+            Assert.Equal(2, GameRun.Count(log, "Gallop(Clone) animator run"));
 
             // A gallop reaches the bottom: bullet time (touch locked, the tap ignored), half a heart, the screen cleared.
             var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
@@ -181,7 +179,7 @@ namespace Game.Tests
             Assert.DoesNotContain("AttackEnter", locked);
 
             // Taps cut the skulls: souls go up, the emptied group shows "perfect", a kill in a row "X2".
-            Assert.Equal(2, Count(Between(log, "GameManager:OnReleaseTouchLimit", "waveChange spine 4_1"), "Skull(Clone) animator death"));
+            Assert.Equal(2, GameRun.Count(Between(log, "GameManager:OnReleaseTouchLimit", "waveChange spine 4_1"), "Skull(Clone) animator death"));
             Assert.Contains("perfectKill(Clone)", hud[2]);
             Assert.True(Souls(hud[2]) > Souls(hud[1]) && Souls(hud[1]) > 0);
             Assert.Contains("    Text \"X2\"\n", hud[3]);
@@ -204,10 +202,10 @@ namespace Game.Tests
             Assert.Matches("ScenePlayer:MoveToShootPoint\n(.*\n)*spine spine appear\n(.*\n)*GameManager:CreateEnemy\n(.*\n)*spine spine continued", dartsWave);
             var world = GameRun.Pieces(run.Out, "World");
             Assert.Contains("  DartsTime(Clone)\n    spine\n", world[1]);
-            Assert.Equal(3, Count(world[2], "  Skull(Clone)\n"));
-            Assert.Equal(3, Count(world[2], "  Kunai(Clone)\n"));
-            Assert.Equal(3, Count(dartsWave, "ScenePlayer:ShootToPoint"));
-            Assert.Equal(3, Count(dartsWave, "Skull(Clone) animator death"));
+            Assert.Equal(3, GameRun.Count(world[2], "  Skull(Clone)\n"));
+            Assert.Equal(3, GameRun.Count(world[2], "  Kunai(Clone)\n"));
+            Assert.Equal(3, GameRun.Count(dartsWave, "ScenePlayer:ShootToPoint"));
+            Assert.Equal(3, GameRun.Count(dartsWave, "Skull(Clone) animator death"));
             Assert.DoesNotContain("AttackEnter", dartsWave);
             // The next wave is cut with the sword again.
             Assert.Contains("ScenePlayer:AttackEnter", Between(run.Log, "waveChange spine 4_2", "waveChange spine 4_3"));
@@ -223,7 +221,7 @@ namespace Game.Tests
             Assert.Matches("spine spine ChuXian\n(.*\n)*spine spine XiaoShi\n(.*\n)*GameManager:InitWave\n(.*\n)*Giant\\(Clone\\) animator stand", wave);
             var world = GameRun.Pieces(run.Out, "World")[3];
             Assert.Contains("  Giant(Clone)\n", world);
-            Assert.Equal(3, Count(wave, "SceneEnemy:BeAttackByPlayer"));
+            Assert.Equal(3, GameRun.Count(wave, "SceneEnemy:BeAttackByPlayer"));
         }
 
         [Fact]
@@ -260,8 +258,8 @@ namespace Game.Tests
             Assert.DoesNotContain("SettlementSucDialog", again);
             Assert.Contains("  BattleView(Clone)\n", again);
             Assert.Contains("  Hero1(Clone)\n", GameRun.Pieces(replay.Out, "World").Last());
-            Assert.Equal(2, Count(replay.Log, "waveChange spine 3_0"));
-            Assert.Equal(1, Count(Between(replay.Log, "GameManager:OnGameSuccess", "GameManager:ReplayGame"), "GameManager:AddFbSoulCoin"));
+            Assert.Equal(2, GameRun.Count(replay.Log, "waveChange spine 3_0"));
+            Assert.Equal(1, GameRun.Count(Between(replay.Log, "GameManager:OnGameSuccess", "GameManager:ReplayGame"), "GameManager:AddFbSoulCoin"));
             var saved = JsonConvert.DeserializeObject<StorageData>(replay.Save);
             Assert.Equal((1, 2), (saved.LastestLevel, saved.LevelStars[1]));
             Assert.DoesNotContain("Exception:", replay.Log);
@@ -325,13 +323,13 @@ namespace Game.Tests
             Assert.Equal("tree: no active object UI/StartDialog(Clone)\n", GameRun.Pieces(click.Out)[0]);
             Assert.Contains("    Text \"", GameRun.Pieces(num.Out, "QteGameNumView(Clone)")[0]);
             Assert.Contains("  sprArrow\n", GameRun.Pieces(cut.Out, "QteGameCutView(Clone)")[0]);
-            Assert.Equal(3, Count(GameRun.Pieces(darts.Out, "QteGameDartsView(Clone)")[0], "sprKunai(Clone)"));
+            Assert.Equal(3, GameRun.Count(GameRun.Pieces(darts.Out, "QteGameDartsView(Clone)")[0], "sprKunai(Clone)"));
 
             // Timed out: the view closed by itself with the elite skull alive and healed, so the next cut opens it again.
             Assert.DoesNotContain("QteGameClickView", GameRun.Pieces(click.Out, "UI")[0]);
             Assert.Contains("  QteSkull(Clone)\n", GameRun.Pieces(click.Out, "World")[0]);
             Assert.Equal(2, GameRun.Pieces(click.Out, "QteGameClickView(Clone)").Count);
-            Assert.Equal(2, Count(click.Log, "GameManager:OnGameResume"));
+            Assert.Equal(2, GameRun.Count(click.Log, "GameManager:OnGameResume"));
             Assert.Single(Regex.Matches(click.Log, "QteSkull\\(Clone\\) animator death"));
         }
 
@@ -355,9 +353,9 @@ namespace Game.Tests
             Assert.Matches("Music audio mute on\nSound audio mute on\nRoleSound audio mute on\n(.*\n)*Sound audio RoleSlide \\(muted\\)", run.Log);
 
             var world = GameRun.Pieces(run.Out, "World");
-            Assert.Equal(2, Count(world[0], "SummonCircleSmall(Clone)"));
+            Assert.Equal(2, GameRun.Count(world[0], "SummonCircleSmall(Clone)"));
             Assert.DoesNotContain("Skull", world[0]);
-            Assert.Equal(2, Count(world[1], "  Skull(Clone)\n"));
+            Assert.Equal(2, GameRun.Count(world[1], "  Skull(Clone)\n"));
             int resumed = run.Log.IndexOf("GameManager:OnGameResume", StringComparison.Ordinal);
             Assert.True(run.Log.IndexOf("GameManager:OnGamePause", StringComparison.Ordinal) < resumed);
             Assert.True(run.Log.IndexOf("Skull(Clone) animator stand", StringComparison.Ordinal) > resumed);
@@ -423,7 +421,7 @@ namespace Game.Tests
             Assert.Contains("    txtSoulNum \"\"\n", again);
             Assert.Contains("    sprHeartFull\n", again);
             Assert.DoesNotContain("SettlementFailDialog", again);
-            Assert.Equal(2, Count(replay.Log, "waveChange spine 5_0"));
+            Assert.Equal(2, GameRun.Count(replay.Log, "waveChange spine 5_0"));
             Assert.Contains("  Hero1(Clone)\n", GameRun.Pieces(replay.Out, "World")[0]);
 
             // Home: the map.

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using ValroVo;
@@ -51,6 +52,9 @@ namespace Game.Tests
         /// <summary>A save past the tutorial, with the first role.</summary>
         public static StorageData PastTheGuide(int currentLevel, int lastestLevel) =>
             new StorageData { GuideComplete = true, CurrentLevel = currentLevel, LastestLevel = lastestLevel, CurrentRoleId = 1, CollectRoleInfos = { 1 } };
+
+        /// <summary>How often the text holds that string.</summary>
+        public static int Count(string text, string what) => Regex.Matches(text, Regex.Escape(what)).Count;
 
         /// <summary>The console output cut into one piece per command that printed (a tree or an error line),
         /// only those starting with the root line when one is given.</summary>

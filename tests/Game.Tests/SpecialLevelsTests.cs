@@ -21,9 +21,6 @@ namespace Game.Tests
             return new GameRun().WithSave(save);
         }
 
-
-        private static int Count(string text, string what) => Regex.Matches(text, Regex.Escape(what)).Count;
-
         /// <summary>Each part appears in the text after the one before it.</summary>
         private static void InOrder(string text, params string[] parts)
         {
@@ -60,16 +57,16 @@ namespace Game.Tests
             Assert.DoesNotContain("GuideDialog(Clone)", p[2]);
             Assert.DoesNotContain("Door0(Clone)", p[2]);
             Assert.DoesNotContain("DonkeySkeleton(Clone)", p[2]);
-            Assert.Equal(1, Count(p[2], "GuideSkull(Clone)"));
+            Assert.Equal(1, GameRun.Count(p[2], "GuideSkull(Clone)"));
             Assert.Contains("Hero1(Clone)", p[2]);
-            Assert.Equal(1, Count(p[2], "GuideFinger(Clone) [button]"));
+            Assert.Equal(1, GameRun.Count(p[2], "GuideFinger(Clone) [button]"));
             InOrder(run.Log, "spine kaimen", "GameManager:OnGamePause", "GameManager:OnGameResume", "spine guanmen");
 
-            Assert.Equal(2, Count(p[3], "GuideSkull(Clone)"));
-            Assert.Equal(2, Count(p[3], "GuideFinger(Clone) [button]"));
-            Assert.Equal(5, Count(p[4], "GuideSkull(Clone)"));
-            Assert.Equal(1, Count(p[4], "GuideFinger(Clone) [button]"));
-            Assert.Equal(8, Count(run.Log, "GuideSkull(Clone) animator death"));
+            Assert.Equal(2, GameRun.Count(p[3], "GuideSkull(Clone)"));
+            Assert.Equal(2, GameRun.Count(p[3], "GuideFinger(Clone) [button]"));
+            Assert.Equal(5, GameRun.Count(p[4], "GuideSkull(Clone)"));
+            Assert.Equal(1, GameRun.Count(p[4], "GuideFinger(Clone) [button]"));
+            Assert.Equal(8, GameRun.Count(run.Log, "GuideSkull(Clone) animator death"));
             Assert.Contains("SettlementSucDialog(Clone)", p[5]);
             Assert.Contains("guideEvent {\"step\":\"第三步\"", run.Log);
 
@@ -143,7 +140,7 @@ namespace Game.Tests
             Assert.Contains("Fire(Clone)", g[5]);
 
             var s = GameRun.Pieces(runs[2].Out);
-            Assert.Equal(2, Count(s[1], "SharkSoldier(Clone)"));
+            Assert.Equal(2, GameRun.Count(s[1], "SharkSoldier(Clone)"));
             Assert.Contains("Bomb(Clone)", s[1]);
             Assert.Contains("SharkSoldier(Clone)", s[3]);
             InOrder(runs[2].Log, "SceneBrownShark:CastSkill", "SceneBrownShark:OnSoldierAllDie", "SceneBrownShark:AppearAnimationComplete", "SceneBrownShark:EarlyLeaveDizzyState");
@@ -167,10 +164,10 @@ namespace Game.Tests
             Assert.Contains("FindMonsterDialog(Clone)", p[0]);
             Assert.Contains("Summoner(Clone)", p[1]);
             Assert.Contains("SummonCircle(Clone)", p[1]);
-            Assert.Equal(2, Count(p[2], "  Skull(Clone)"));
+            Assert.Equal(2, GameRun.Count(p[2], "  Skull(Clone)"));
             Assert.Matches("SummonProgress\\(Clone\\)\n +imgProgress \\[fill 0\\.\\d+\\]", p[2]);
-            Assert.Equal(4, Count(run.Log, "GameManager:OnSummonControl"));
-            Assert.Equal(6, Count(run.Log, "Skull(Clone) animator death") - Count(run.Log, "BombSkull(Clone) animator death"));
+            Assert.Equal(4, GameRun.Count(run.Log, "GameManager:OnSummonControl"));
+            Assert.Equal(6, GameRun.Count(run.Log, "Skull(Clone) animator death") - GameRun.Count(run.Log, "BombSkull(Clone) animator death"));
             Assert.DoesNotContain("Skull(Clone) animator run", run.Log);   // every group waited while summoned
             Assert.Contains("Hero1(Clone) animator kill", run.Log);
             Assert.DoesNotContain("Skull(Clone)", p[3]);
