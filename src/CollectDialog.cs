@@ -626,6 +626,12 @@ public class CollectDialog : DialogBase
 			float progress = targetNum == 0 ? 0 : (curNum * 1f / targetNum);
 			script.slider.value = progress;
 			script.textSliderCount.text = Mathf.Floor(progress * 100).ToString();
+			// GetReward pays only a task with a stored record.
+			Singleton<TaskManager>.Instance.GetAchieveStateInfo(achieveInfo.id, out _);
+			script.itemBg.onClick.AddListener(() =>
+			{
+				Singleton<TaskManager>.Instance.GetReward(achieveInfo.id);
+			});
 		}
 		else
 		{

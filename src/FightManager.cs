@@ -120,7 +120,7 @@ public class FightManager : Singleton<FightManager>
         var storageData = Singleton<StorageManager>.Instance.GetStorageData();
         // 有试玩对象
         if (storageData.CurrentTrialRoleId != 0 &&
-            Singleton<CollectCtrl>.Instance.GetTrialRoleSkinEndTime(storageData.CurrentTrialRoleId) != 0)
+            Singleton<CollectCtrl>.Instance.GetTrialRoleSkinEndTime(storageData.CurrentTrialRoleId) > TimeUtils.Now)
         {
             return storageData.CurrentTrialRoleId;
         }
@@ -352,6 +352,7 @@ public class FightManager : Singleton<FightManager>
         }
         
         mBombEnemys.Clear();
+        mWaveEnemys.Clear();
     }
     
     /// <summary>
@@ -652,6 +653,10 @@ public class FightManager : Singleton<FightManager>
 
     public void KillEnemyByDarts(SceneEnemy se)
     {
+        if (mWaveEnemys.TryGetValue(se.GroupId, out var seList))
+        {
+            seList.Remove(se);
+        }
         Singleton<GameManager>.Instance.AddFbSoul(se.Soul);
     }
     

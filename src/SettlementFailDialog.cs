@@ -163,6 +163,7 @@ public class SettlementFailDialog : DialogBase
         
         // Written back every time, so the level gets an entry even when the record isn't beaten.
         storageData.BestScores[gameManager.CurrentLevel] = bs;
+        Singleton<StorageManager>.Instance.DataChange = true;
         textBestScore.text = bs.ToString();
     }
 

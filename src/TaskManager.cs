@@ -191,14 +191,10 @@ public class TaskManager : Singleton<TaskManager>
             for (int i = levelStartIndex; i < levelEndIndex; i++)
             {
                 int stars;
-                // Levels missing from LevelStars do not block the reward. Only a level that is
-                // stored with fewer than 3 stars stops it.
-                if (storageData.LevelStars.TryGetValue(i, out stars))  //level是全局的  存储是本章节的
+                // A level missing from LevelStars, or stored with fewer than 3 stars, stops it.
+                if (!storageData.LevelStars.TryGetValue(i, out stars) || stars < 3)  //level是全局的  存储是本章节的
                 {
-                    if (stars < 3)
-                    {
-                        return;
-                    }
+                    return;
                 }
             }
         }

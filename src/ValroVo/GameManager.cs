@@ -823,6 +823,13 @@ namespace ValroVo
 			Debug.LogFormat("{0}:OnRoleRevive", GetType().Name);
 			// 进入游戏状态
 			mInGame = true;
+			// The fatal hit left the touch lock on and the hero at 0 hit points.
+			OnReleaseTouchLimit();
+			ScenePlayer hero = Singleton<FightManager>.Instance.CurrentHero;
+			if (hero)
+			{
+				hero.RecoverHp();
+			}
 			// Boss levels resume without any wave checks. On other levels, if every enemy is
 			// already gone, the next wave starts here unless the battle view's swipe hint is still
 			// showing.

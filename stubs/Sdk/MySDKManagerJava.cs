@@ -1,6 +1,7 @@
 // Plain stand-in for the ad and analytics SDK, the Java class com/jalledex/libtoponpangle/MySDKManager that
 // the game reaches through the Android bridge: analytics calls write one log line; every ad request counts
 // as an ad shown and watched to the end, reported to the request's proxy on later frames, one callback a frame.
+// The console's `adfail on` makes every ad request fail instead (one Error, "no fill"), until `adfail off`.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
@@ -11,7 +12,7 @@ namespace Sdk
     {
         internal const string ClassName = "com/jalledex/libtoponpangle/MySDKManager";
 
-        private const int Finish = 1, Close = 2, Show = 5;
+        private const int Finish = 1, Close = 2, Error = 3, Show = 5;
 
         private sealed class Callback
         {
@@ -19,12 +20,19 @@ namespace Sdk
             internal AndroidJavaProxy proxy;
             internal string method;
             internal int state;
+            internal string error;
         }
 
         private static readonly Queue<Callback> Pending = new Queue<Callback>();
 
+        private static bool fail;
+
         [ModuleInitializer]
-        internal static void Init() => Scene.InputSteps.Add(Advance);
+        internal static void Init()
+        {
+            Scene.InputSteps.Add(Advance);
+            PlayerConsole.Commands["adfail"] = args => fail = args[0] == "on";
+        }
 
         /// <summary>Each frame, the next callback queued on an earlier frame.</summary>
         private static void Advance()
@@ -32,14 +40,14 @@ namespace Sdk
             if (Pending.Count == 0 || Pending.Peek().frame >= Scene.FrameCount) return;
             var c = Pending.Dequeue();
             Debug.Log("SDK 广告回调: " + c.method + "(" + c.state + ")");
-            c.proxy.InvokeCallback(c.method, new object[] { c.state, new string[] { null } });
+            c.proxy.InvokeCallback(c.method, new object[] { c.state, new string[] { c.error } });
         }
 
         private static void Report(string what, AndroidJavaProxy proxy, string method, params int[] states)
         {
-            Debug.Log("SDK 请求" + what + ": 广告已播放并看完");
-            foreach (int state in states)
-                Pending.Enqueue(new Callback { frame = Scene.FrameCount, proxy = proxy, method = method, state = state });
+            Debug.Log("SDK 请求" + what + (fail ? ": 无广告填充" : ": 广告已播放并看完"));
+            foreach (int state in fail ? new[] { Error } : states)
+                Pending.Enqueue(new Callback { frame = Scene.FrameCount, proxy = proxy, method = method, state = state, error = fail ? "no fill" : null });
         }
 
         // ---- analytics ----

@@ -50,19 +50,29 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>The first active object, in hierarchy order, whose full path ends with the given path (whole names).</summary>
+        /// <summary>
+        /// The first active object, in hierarchy order, whose full path ends with the given path (whole names);
+        /// a path ending in #N names the N-th such object.
+        /// </summary>
         internal static GameObject Find(string path)
         {
-            var wanted = path.Split('/');
+            int hash = path.LastIndexOf('#'), skip = 0;
+            var plain = path;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int nth) && nth >= 1)
+            {
+                skip = nth - 1;
+                plain = path.Substring(0, hash);
+            }
+            var wanted = plain.Split('/');
             foreach (var root in Scene.Roots.ToArray())
             {
-                var found = Find(root, new List<string>(), wanted);
+                var found = Find(root, new List<string>(), wanted, ref skip);
                 if (found != null) return found;
             }
             throw new ArgumentException("no active object " + path);
         }
 
-        private static GameObject Find(Transform t, List<string> names, string[] wanted)
+        private static GameObject Find(Transform t, List<string> names, string[] wanted, ref int skip)
         {
             if (!t.gameObject.activeInHierarchy) return null;
             names.Add(t.gameObject.name);
@@ -73,11 +83,11 @@ namespace UnityEngine
                     bool match = true;
                     for (int i = 0; i < wanted.Length && match; i++)
                         match = names[names.Count - wanted.Length + i] == wanted[i];
-                    if (match) return t.gameObject;
+                    if (match && skip-- == 0) return t.gameObject;
                 }
                 foreach (var child in t.children.ToArray())
                 {
-                    var found = Find(child, names, wanted);
+                    var found = Find(child, names, wanted, ref skip);
                     if (found != null) return found;
                 }
                 return null;

@@ -266,6 +266,13 @@ namespace ValroVo.SceneObj
             return mHp == mMaxHp;
         }
 
+        /// <summary>Back to full hit points, as after a revive.</summary>
+        public void RecoverHp()
+        {
+            mHp = mMaxHp;
+            Singleton<EventManager>.Instance.Fire(eEventType.PlayerHpChange);
+        }
+
         public void SetAttackMode(bool isSword)
         {
             Debug.LogFormat("{0}:SetAttackMode", GetType().Name);
