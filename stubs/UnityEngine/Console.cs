@@ -1,6 +1,6 @@
 // Stand-in for the screen and the editor: the console reads commands from standard input, one a line
-// (wait, tree, spawn, menu, quit here; the input commands are registered by the UI stand-in), and runs
-// the player loop between them.
+// (wait, tree, spawn, menu, quit here; the input commands are registered by the UI stand-in, adfail by the
+// SDK stand-in), and runs the player loop between them.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -134,11 +134,15 @@ namespace Game.Tests
         [Fact]
         public void Job5_TheAdGrantsAShieldThatAbsorbsOneHit()
         {
-            var run = OnLevel(10).Play(new Script(lockedFirst: true, start: "btnAd")
+            // Role 2's trial has ended: the battle takes the owned role 1.
+            var save = GameRun.PastTheGuide(10, 9);
+            save.CurrentTrialRoleId = 2;
+            save.TrialRoleSkins[2] = 1;
+            var run = new GameRun().WithSave(save).Play(new Script(lockedFirst: true, start: "btnAd")
                 .Add("wait 0.1", "tree UI/StartDialog(Clone)", "click btnStart")
                 .At(0.1, "tree UI/BattleView(Clone)")
                 // The gallops reach the bottom line at about 7.9 s and hit the hero at about 9.4 s.
-                .At(10.0, "tree UI/BattleView(Clone)").Lines);
+                .At(10.0, "tree UI/BattleView(Clone)", "tree World").Lines);
 
             var pieces = GameRun.Pieces(run.Out);
             Assert.Equal("tree: no active object UI/StartDialog(Clone)\n", pieces[0]);
@@ -152,6 +156,7 @@ namespace Game.Tests
             var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Contains("  sprShield\n", hud[0]);
             Assert.DoesNotContain("sprHeart", hud[0]);
+            Assert.Contains("  Hero1(Clone)\n", GameRun.Pieces(run.Out, "World")[0]);
             Assert.Contains("ScenePlayer:BeAttacked", run.Log);
             Assert.Contains("  sprHeartFull\n", hud[1]);
             Assert.DoesNotContain("sprHeartHalf", hud[1]);
@@ -172,6 +177,8 @@ namespace Game.Tests
             // A gallop reaches the bottom: bullet time (touch locked, the tap ignored), half a heart, the screen cleared.
             var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Contains("  sprHeartFull\n", hud[0]);
+            Assert.DoesNotContain("sprHeartHalf", hud[0]);
+            Assert.DoesNotContain("sliderHp", hud[0]);
             Assert.Contains("  sprHeartHalf\n", hud[1]);
             Assert.DoesNotContain("sprHeartFull", hud[1]);
             var locked = Between(log, "GameManager:OnTouchLimit", "GameManager:OnReleaseTouchLimit");
@@ -183,9 +190,10 @@ namespace Game.Tests
             Assert.Contains("perfectKill(Clone)", hud[2]);
             Assert.True(Souls(hud[2]) > Souls(hud[1]) && Souls(hud[1]) > 0);
             Assert.Contains("    Text \"X2\"\n", hud[3]);
-            // The bomb left alone blows itself up once the skulls are gone, hurting nobody.
+            // The bomb left alone blows itself up once the skulls are gone, hurting nobody; after the darts wave
+            // that group cut down in one streak is still perfect (its bonus souls paid).
             var bombWave = Between(log, "waveChange spine 4_2", "waveChange spine 4_3");
-            Assert.Contains("BombSkull(Clone) animator death", bombWave);
+            Assert.Contains("BombSkull(Clone) animator death\nGameManager:AddFbSoul\nGameManager:AddFbSoul\n", bombWave);
             Assert.DoesNotContain("BeAttacked", bombWave);
             Assert.True(Souls(hud[4]) > Souls(hud[3]));
             // The giant takes three cuts and the hero's kill animation.
@@ -336,7 +344,11 @@ namespace Game.Tests
         [Fact]
         public void Job12_ThePauseMenuStopsTheGameAndLeadsHomeOrReplays()
         {
-            var run = OnLevel(6).Play(new Script(lockedFirst: true)
+            // Role 2 is on a running trial: it fights instead of the owned role 1.
+            var save = GameRun.PastTheGuide(6, 5);
+            save.CurrentTrialRoleId = 2;
+            save.TrialRoleSkins[2] = 9999999999999;
+            var run = new GameRun().WithSave(save).Play(new Script(lockedFirst: true)
                 // Paused while the summon circles show: no skull comes until the game goes on.
                 .At(1.15, "click btnSet").At(1.2, "tree UI/BattleView(Clone)")
                 .At(2.7, "tree World", "click btnMusic", "click btnVoice").At(2.85, "tree UI/BattleView(Clone)")
@@ -344,7 +356,9 @@ namespace Game.Tests
                 // Paused in the middle of a slide; btnPause goes on.
                 .At(3.8, "touch 540 1500").At(3.85, "click btnSet").At(4.85, "click btnPause")
                 .At(5.6, "click btnSet", "click BattleView(Clone)/btnReplay").At(7.2, "tree")
-                .At(7.4, "click btnSet", "click BattleView(Clone)/btnHome").At(8.4, "tree UI").Lines);
+                // The replayed wave's two skulls, cut in one streak: "perfect".
+                .At(7.6, "touch 290 1600").At(8.1, "touch 790 1560").At(8.3, "tree UI/BattleView(Clone)")
+                .At(8.5, "click btnSet", "click BattleView(Clone)/btnHome").At(9.5, "tree UI").Lines);
 
             var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Matches("^BattleView\\(Clone\\)\n  btnPause \\[button\\]\n", hud[0]);
@@ -367,7 +381,8 @@ namespace Game.Tests
             Assert.Matches("GameManager:ReplayGame\n(.*\n)*GameManager:OnGameStart\n(.*\n)*waveChange spine 4_0\n(.*\n)*GameManager:CreateHero", run.Log);
             var replayed = GameRun.Pieces(run.Out, "Canvas")[0];
             Assert.Contains("  BattleView(Clone)\n", replayed);
-            Assert.Contains("    Hero1(Clone)\n", replayed);
+            Assert.Contains("    Hero2(Clone)\n", replayed);
+            Assert.Contains("  perfectKill(Clone)\n", hud[2]);
             Assert.Contains("levelEvent {\"op\":\"refresh\"", run.Log);
             Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n", GameRun.Pieces(run.Out, "UI").Last());
             Assert.DoesNotContain("BattleView", GameRun.Pieces(run.Out, "UI").Last());
@@ -383,14 +398,27 @@ namespace Game.Tests
             Script Dying() => new Script()
                 .At(2.0, "touch 290 1600").At(12.0, "tree UI/BattleView(Clone)").At(13.0, "touch 540 1260")
                 .At(13.2, "tree UI/BattleView(Clone)").At(16.1, "touch 340 1640").At(17.0, "tree UI");
-            var revive = OnLevel(8);
-            var replay = OnLevel(8);
+            // Level 11 (index 10): a gallop takes half a heart, the two skulls left alone the rest; the fail dialog comes at
+            // about 23.5 s and the ad revives.
+            Script Revived() => new Script()
+                .At(8.5, "touch 540 1500").At(24.5, "tree UI", "click SettlementFailDialog(Clone)/btnAd").At(24.8, "tree UI/BattleView(Clone)");
+            var best = GameRun.PastTheGuide(8, 7);
+            best.BestScores[8] = 999;
+            var revive = OnLevel(10);
+            var again = OnLevel(10);
+            var replay = new GameRun().WithSave(best);
             var home = OnLevel(8);
-            Play((revive, Dying().At(19.0, "tree UI", "click SettlementFailDialog(Clone)/btnAd").At(19.3, "tree UI").At(21.0, "tree UI").Lines),
-                (replay, Dying().At(19.0, "click SettlementFailDialog(Clone)/btnReplay").At(19.2, "tree UI").At(20.7, "tree World").Lines),
-                (home, Dying().At(19.0, "click SettlementFailDialog(Clone)/btnHome").At(20.0, "tree UI").Lines));
+            Play((revive, Revived()
+                    // The revived hero plays on as in the won level 11 (12.2 s later): darts, the bomb wave, the giant.
+                    .At(28.2, "touch 240 1730", "touch 540 1730", "touch 840 1730").At(32.5, "touch 540 1460").At(33.1, "touch 740 1540")
+                    .At(39.0, "touch 540 1636").At(39.5, "touch 540 1596").At(40.0, "touch 540 1556").At(45.7, "tree UI").Lines),
+                // Left alone after the revive: the darts wave takes half a heart, the bomb wave the rest.
+                (again, Revived().At(57.0, "tree UI").Lines),
+                (replay, Dying().At(18.3, "tree UI/SettlementFailDialog(Clone)")
+                    .At(19.0, "tree UI/SettlementFailDialog(Clone)", "click SettlementFailDialog(Clone)/btnReplay").At(19.2, "tree UI").At(20.7, "tree World").Lines),
+                (home, Dying().At(19.0, "tree UI", "click SettlementFailDialog(Clone)/btnHome").At(20.0, "tree UI").Lines));
 
-            foreach (var run in new[] { revive, replay, home })
+            foreach (var run in new[] { replay, home })
             {
                 var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
                 Assert.Contains("  sprHeartFull\n", hud[0]);
@@ -403,29 +431,52 @@ namespace Game.Tests
                 Assert.DoesNotContain("Exception:", run.Log);
             }
 
-            var failed = GameRun.Pieces(revive.Out, "UI")[1];
-            var score = Regex.Match(failed, "  SettlementFailDialog\\(Clone\\)\n    sprDartsOne\n    textScore \"(\\d+)\"\n    textBestScore \"(\\d+)\"\n");
+            // A new best: the record badge, and the best score kept in the save after Home.
+            var failed = GameRun.Pieces(home.Out, "UI")[1];
+            var score = Regex.Match(failed, "  SettlementFailDialog\\(Clone\\)\n    sprRefreshRecord\n    sprDartsOne\n    textScore \"(\\d+)\"\n    textBestScore \"(\\d+)\"\n");
             Assert.True(score.Success, failed);
             Assert.True(int.Parse(score.Groups[1].Value) > 0);
             Assert.Equal(score.Groups[1].Value, score.Groups[2].Value);
             Assert.Contains("    btnAd [button]\n    btnReplay [button]\n    btnHome [button]\n", failed);
+            Assert.Equal(int.Parse(score.Groups[1].Value), JsonConvert.DeserializeObject<StorageData>(home.Save).BestScores[8]);
+            // Below the best: no badge, neither while counting nor after.
+            var counting = GameRun.Pieces(replay.Out, "SettlementFailDialog(Clone)");
+            Assert.Contains("  textBestScore \"\"\n", counting[0]);
+            Assert.Contains("  textBestScore \"999\"\n", counting[1]);
+            Assert.All(counting, dialog => Assert.DoesNotContain("sprRefreshRecord", dialog));
 
-            // The ad revives: the dialog goes, the game resumes and the next wave's banner comes.
-            Assert.Contains("rewardAdEvent {\"scene\":\"rebirth\",\"op\":\"done\"", revive.Log);
-            Assert.Matches("GameManager:ReviveRole\nGameManager:OnRoleRevive\n(.*\n)*GameManager:OnGameResume\n", revive.Log);
-            Assert.DoesNotContain("SettlementFailDialog", GameRun.Pieces(revive.Out, "UI")[2]);
-            Assert.Contains("  FindMonsterDialog(Clone)\n", GameRun.Pieces(revive.Out, "UI")[3]);
+            // The ad revives with full hearts: the dialog goes, the game resumes, taps throw darts and cut, the level is won.
+            foreach (var run in new[] { revive, again })
+            {
+                Assert.Contains("    btnAd [button]\n", GameRun.Pieces(run.Out, "UI")[0]);
+                Assert.Contains("rewardAdEvent {\"scene\":\"rebirth\",\"op\":\"done\"", run.Log);
+                Assert.Matches("GameManager:ReviveRole\nGameManager:OnRoleRevive\n(.*\n)*GameManager:OnGameResume\n", run.Log);
+                var revived = GameRun.Pieces(run.Out, "BattleView(Clone)")[0];
+                Assert.Contains("  sprHeartFull\n", revived);
+                Assert.DoesNotContain("sprHeartHalf", revived);
+                Assert.DoesNotContain("Exception:", run.Log);
+            }
+            var played = revive.Log.Substring(revive.Log.IndexOf("GameManager:ReviveRole", StringComparison.Ordinal));
+            Assert.Equal(3, GameRun.Count(played, "ScenePlayer:ShootToPoint"));
+            Assert.Contains("ScenePlayer:PlayKillAnimation", played);
+            Assert.DoesNotContain("ScenePlayer:OnDie", played);
+            Assert.Contains("SettlementSucDialog(Clone)", GameRun.Pieces(revive.Out, "UI").Last());
+            // A second death in the same run: two hits after the revive, and no ad on the fail dialog.
+            Assert.Equal(2, GameRun.Count(again.Log.Substring(again.Log.IndexOf("GameManager:ReviveRole", StringComparison.Ordinal)), "ScenePlayer:BeAttacked"));
+            var second = GameRun.Pieces(again.Out, "UI").Last();
+            Assert.Contains("  SettlementFailDialog(Clone)\n", second);
+            Assert.DoesNotContain("btnAd", second);
 
             // Replay: the level again from its intro, hearts full, souls cleared.
-            var again = GameRun.Pieces(replay.Out, "UI")[1];
-            Assert.Contains("    txtSoulNum \"\"\n", again);
-            Assert.Contains("    sprHeartFull\n", again);
-            Assert.DoesNotContain("SettlementFailDialog", again);
+            var restarted = GameRun.Pieces(replay.Out, "UI")[1];
+            Assert.Contains("    txtSoulNum \"\"\n", restarted);
+            Assert.Contains("    sprHeartFull\n", restarted);
+            Assert.DoesNotContain("SettlementFailDialog", restarted);
             Assert.Equal(2, GameRun.Count(replay.Log, "waveChange spine 5_0"));
             Assert.Contains("  Hero1(Clone)\n", GameRun.Pieces(replay.Out, "World")[0]);
 
             // Home: the map.
-            var map = GameRun.Pieces(home.Out, "UI")[1];
+            var map = GameRun.Pieces(home.Out, "UI")[2];
             Assert.Matches("^UI\n  LevelSelectView\\(Clone\\)\n(.*\n)*  MainNavigateView\\(Clone\\)\n", map);
             Assert.DoesNotContain("BattleView", map);
             Assert.Contains("GameManager:ReturnMenu", home.Log);

@@ -11,9 +11,9 @@ namespace Game.Tests
     public class MenuDialogsTests
     {
         /// <summary>A save past the tutorial (so the title leads to the map), with the given changes.</summary>
-        private static GameRun WithSave(string soul, string moon, string extra = "") => new GameRun().WithSave(
+        private static GameRun WithSave(string soul, string moon, string extra = "", string stars = "\"0\":3") => new GameRun().WithSave(
             "{\"CurrentLevel\":1,\"LastestLevel\":1,\"GuideComplete\":true,\"CurrentRoleId\":1,\"CollectRoleInfos\":[1]," +
-            "\"LevelStars\":{\"0\":3},\"SoulCoin\":" + soul + ",\"MoonCoin\":" + moon + extra + "}");
+            "\"LevelStars\":{" + stars + "},\"SoulCoin\":" + soul + ",\"MoonCoin\":" + moon + extra + "}");
 
         /// <summary>What the last `tree` of that object printed.</summary>
         private static string Last(string output, string root) => output.Substring(output.LastIndexOf(root + "\n"));
@@ -23,9 +23,11 @@ namespace Game.Tests
         [Fact]
         public void CollectionShowsFourTabsAndPaysAFinishedAchievement()
         {
+            // Chapter 1 (levels 0-15) all at 3 stars; chapter 2 (16-29) at 3 stars but for level 29, not played.
+            var stars = string.Join(",", Enumerable.Range(0, 29).Select(level => $"\"{level}\":3"));
             var run = WithSave("100", "25",
                 ",\"CurrentTrialRoleId\":2,\"TrialRoleSkins\":{\"2\":9999999999999},\"CollectMonsterInfos\":[1001]," +
-                "\"AchieveStateInfos\":{\"1\":{\"id\":1,\"currentNum\":20,\"obtain\":false}}");
+                "\"AchieveStateInfos\":{\"1\":{\"id\":1,\"currentNum\":20,\"obtain\":false},\"2\":{\"id\":2,\"currentNum\":10,\"obtain\":false}}", stars);
             run.Play(ToMap.Concat(new[]
             {
                 "click btnCollect", "wait 0.4", "tree CollectDialog(Clone)",
@@ -33,7 +35,8 @@ namespace Game.Tests
                 "click content/CollectItemMonster(Clone)", "wait 0.1", "tree PopupDialog(Clone)", "click PopupDialog(Clone)/btnClose",
                 "click btnEffect", "wait 0.4", "tree CollectDialog(Clone)",
                 "click btnAchievement", "wait 0.4",
-                "click CollectItemAch(Clone)/itemBg", "click CollectItemAch(Clone)/itemBg",
+                "click CollectItemAch(Clone)/itemBg", "click CollectItemAch(Clone)/itemBg", "click CollectItemAch(Clone)/itemBg#2",
+                "click CollectItemAch(Clone)/itemBg#5", "click CollectItemAch(Clone)/itemBg#5", "click CollectItemAch(Clone)/itemBg#6",
                 "click btnAchievement", "wait 0.4", "tree CollectDialog(Clone)", "tree MainNavigateView(Clone)/txtMoonCoinNum",
             }).ToArray());
             var trees = run.Out.Split("CollectDialog(Clone)\n");
@@ -50,11 +53,17 @@ namespace Game.Tests
             Assert.Contains("textTitle \"特效收集\"\n  slider [slider 0]\n  textSliderNum \"0\"", trees[3]);
             Assert.Equal(4, trees[3].Split("sprLock").Length - 1);
             Assert.Contains("btnBuySoul [button]\n          textPriceSoul \"20\"", trees[3]);
-            // Achievements: the finished one pays its 10 moon coins once; 1 of 7 obtained.
+            // Achievements: the two finished ones (the second reached as itemBg#2) pay 10 and 5 moon coins once, the full
+            // chapter its 30 once, the chapter with a level not played nothing; 3 of 7 obtained.
             Assert.Contains("textCoin \"X10\"\n        textContent \"击杀20只怪物\"\n        textProgress \"20/20\"", trees[4]);
-            Assert.Contains("textTitle \"成就收集\"\n  slider [slider 0.143]\n  textSliderNum \"14\"\n  txtSoulNum \"100\"\n  txtMoonCoinNum \"35\"", trees[4]);
-            Assert.EndsWith("txtMoonCoinNum \"35\"\n", run.Out);
+            Assert.Contains("textContent \"第一章全部满星\"\n        textProgress \"48/48\"", trees[4]);
+            Assert.Contains("textContent \"第二章全部满星\"\n        textProgress \"39/42\"", trees[4]);
+            Assert.Contains("textTitle \"成就收集\"\n  slider [slider 0.429]\n  textSliderNum \"42\"\n  txtSoulNum \"100\"\n  txtMoonCoinNum \"70\"", trees[4]);
+            Assert.EndsWith("txtMoonCoinNum \"70\"\n", run.Out);
             Assert.Contains("\"1\":{\"id\":1,\"currentNum\":20,\"obtain\":true}", run.Save);
+            Assert.Contains("\"2\":{\"id\":2,\"currentNum\":10,\"obtain\":true}", run.Save);
+            Assert.Contains("\"5\":{\"id\":5,\"currentNum\":0,\"obtain\":true}", run.Save);
+            Assert.Contains("\"6\":{\"id\":6,\"currentNum\":0,\"obtain\":false}", run.Save);
             Assert.DoesNotContain("Exception", run.Log);
         }
 
@@ -107,6 +116,33 @@ namespace Game.Tests
             Assert.Contains("\"CurrentRoleId\":1,\"CollectRoleInfos\":[1,2,3],\"CurrentTrialRoleId\":0", run.Save);
             Assert.Contains("\"CollectEffectInfos\":[201,202],\"CurrentHitEffect\":202", run.Save);
             Assert.Contains("\"SoulCoin\":10.0,\"MoonCoin\":5.0", run.Save);
+            Assert.DoesNotContain("Exception", run.Log);
+        }
+
+        [Fact]
+        public void AnAdThatFailsShowsToastsThatFlyUpAndGrantsNothing()
+        {
+            var run = WithSave("80", "35");
+            run.Play(ToMap.Concat(new[]
+            {
+                "click btnCollect", "wait 0.4", "click CollectItemRole(Clone)/btnBuyMoon", "adfail on",
+                "click PopupDialog(Clone)/btnTrial", "click PopupDialog(Clone)/btnTrial", "click PopupDialog(Clone)/btnTrial",
+                "wait 0.1", "tree UI", "wait 0.5", "tree UI", "wait 1.5", "tree UI", "tree PopupDialog(Clone)/btnTrial",
+                "adfail off", "click PopupDialog(Clone)/btnTrial", "wait 0.2", "tree PopupDialog(Clone)/btnTrial",
+            }).ToArray());
+
+            // Three errors: their toasts come at most one per 150 ms, then fly up and go.
+            var ui = GameRun.Pieces(run.Out, "UI");
+            Assert.True(GameRun.Count(ui[0], "SysInfoNormal(Clone)") <= 1, ui[0]);
+            Assert.Equal(3, GameRun.Count(ui[1], "SysInfoNormal(Clone)\n    textMsg \"广告准备中，请稍后再试\"\n"));
+            Assert.DoesNotContain("SysInfoNormal", ui[2]);
+            Assert.Equal(3, GameRun.Count(run.Log, "\"scene\":\"tryHero\",\"op\":\"cancel\",\"status\":\"no fill\""));
+            // No trial for an error; with ads back on, the next one is watched and grants it.
+            var trial = GameRun.Pieces(run.Out, "btnTrial [button]");
+            Assert.Equal("btnTrial [button]\n  textTrial \"试用\"\n", trial[0]);
+            Assert.StartsWith("btnTrial [button]\n  textTrial \"23:59:5", trial[1]);
+            Assert.Contains("SDK 请求激励视频: 广告已播放并看完", run.Log);
+            Assert.Contains("\"CurrentTrialRoleId\":3", run.Save);
             Assert.DoesNotContain("Exception", run.Log);
         }
 
@@ -170,10 +206,8 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>
-    /// Toasts come only from an ad error, and no stand-in answers one, so no console run reaches them: the game's
-    /// SysInfoCtrl is driven here by hand, as the game's loop calls it (OnUpdate with the wall clock in ms).
-    /// </summary>
+    /// <summary>The toasts' spacing rule: the game's SysInfoCtrl driven by hand, as the game's loop calls it (OnUpdate
+    /// with the wall clock in ms).</summary>
     [Collection("InProcess")]
     public class MenuDialogsToastTests
     {

@@ -10,6 +10,7 @@ namespace Game.Tests
 {
     /// <summary>Jobs 1, 3, 4, 15 and 20: the title screen, the level map, choosing a level, the main menu bar
     /// and the progress kept over a new start, each played through the player's console.</summary>
+    [Collection("InProcess")]
     public class MenuJobsTests
     {
         /// <summary>A run whose save is already past the tutorial: levels 0..2 passed with 3, 2 and 1 stars.</summary>
@@ -64,6 +65,9 @@ namespace Game.Tests
             Assert.Matches("bossLevelLock\\(Clone\\) \\[button\\]\n +textStar \"30\"\n +Text \"第16关\"", map);
             Assert.Contains("Text \"第45关\"", map);
             Assert.Matches("sprUnlocks0\n +sprLocks1\n +sprLocks2\n +sprRole\n", map);
+            // The role marker starts on theme 0's icon, where MoveSprRole puts it (the map guide doesn't move it).
+            var view = UnityEngine.Resources.Load<UnityEngine.GameObject>("UI/LevelSelectView").transform;
+            Assert.Equal(view.Find("sprLocks0").localPosition, view.Find("sprRole").localPosition);
 
             Assert.Equal(new[] { "afterLoading", "home1", "home2", "home3", "home2", "home2" }, Scenes(run.Log));
             Assert.Contains("Sound audio ThemeSlide", run.Log);

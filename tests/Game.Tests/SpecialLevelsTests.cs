@@ -81,7 +81,7 @@ namespace Game.Tests
 
         /// <summary>Map, the boss's node, start. The boss lock only shows (GAPS.md §5), so with the darts of
         /// the earlier themes the first locked boss node is this theme's boss.</summary>
-        private static readonly string[] StartBoss = { "wait 1", "click LoginView(Clone)/btnNext", "wait 1", "click bossLevelLock(Clone)", "wait 0.5", "click StartDialog(Clone)/btnStartGray", "wait 3", "tree World" };
+        private static readonly string[] StartBoss = { "wait 1", "click LoginView(Clone)/btnNext", "wait 1", "click bossLevelLock(Clone)", "wait 0.5", "click StartDialog(Clone)/btnStartGray", "tree BattleView(Clone)/bloodFrame/sliderHp", "wait 3", "tree World" };
 
         private static string[] Script(params string[] commands) => StartBoss.Concat(commands).ToArray();
 
@@ -93,7 +93,7 @@ namespace Game.Tests
             var donkey = Task.Run(() => SaveAt(14, 0).Play(Script(
                 "touch 540 710", "wait 0.7", "touch 250 960",
                 "wait 8.3", "tree World",                                               // 1: barrels
-                "wait 6.6", "touch 1080 960", "wait 0.8", "touch 0 960", "wait 0.5", "tree BattleView(Clone)/sliderHp",
+                "wait 6.6", "touch 1080 960", "wait 0.8", "touch 0 960", "wait 0.5", "tree BattleView(Clone)/bloodFrame/sliderHp",
                 "wait 14", "touch 1080 960", "wait 0.8", "touch 0 960", "wait 4", "tree UI")));
             // Dragon: the hero stands where the bat drops (bat bombs first), so the boss is stunned; the
             // second bat is left alone and fire follows; the third is touched again.
@@ -101,7 +101,7 @@ namespace Game.Tests
                 "wait 3", "tree World",                                                 // 1: bat bombs
                 "wait 1.1", "tree World",                                               // 2: the drop bat
                 "wait 1.9", "touch 540 1520", "wait 0.7", "touch 540 960", "wait 0.3", "touch 250 710",
-                "wait 0.3", "tree World", "wait 0.7", "tree BattleView(Clone)/sliderHp", // 3: casts again at once
+                "wait 0.3", "tree World", "wait 0.7", "tree BattleView(Clone)/bloodFrame/sliderHp", // 3: casts again at once
                 "wait 9", "tree World",                                                 // 5: fire
                 "wait 12.8", "touch 290 660", "wait 2.3", "touch 540 1520", "wait 0.8", "touch 540 960", "wait 4", "tree UI")));
             // Shark: it hides and summons moles and a mine; with the moles cut down it chases the hero
@@ -109,7 +109,7 @@ namespace Game.Tests
             var shark = Task.Run(() => SaveAt(43, 30).Play(Script(
                 "wait 2", "touch 540 910", "wait 4.5", "tree World",                  // 1: moles and mine
                 "touch 240 1160", "wait 0.7", "touch 840 1160", "wait 0.1", "touch 540 260",
-                "wait 3.6", "touch 540 1010", "wait 0.8", "touch 540 700", "wait 0.3", "tree BattleView(Clone)/sliderHp",
+                "wait 3.6", "touch 540 1010", "wait 0.8", "touch 540 700", "wait 0.3", "tree BattleView(Clone)/bloodFrame/sliderHp",
                 "wait 0.5", "touch 525 935", "wait 0.7", "touch 250 1185", "wait 3.3", "tree World", // 3: stage 1 moles
                 "touch 1080 1185", "wait 0.7", "touch 340 260",
                 "wait 3.8", "touch 465 1010", "wait 0.8", "touch 465 560", "wait 4", "tree UI")));
@@ -118,28 +118,30 @@ namespace Game.Tests
             foreach (var (run, boss, level) in runs.Zip(new[] { ("DonkeySkeleton", 15), ("DragonSkeleton", 29), ("BrownShark", 44) }, (r, b) => (r, b.Item1, b.Item2)))
             {
                 var p = GameRun.Pieces(run.Out);
+                Assert.Equal("sliderHp [slider 1]\n", p[0]);   // the boss bar starts full
+                p.RemoveAt(0);
                 Assert.Contains("Door0(Clone)", p[0]);
                 Assert.Contains(boss + "(Clone)", p[0]);
                 InOrder(run.Log, "spine kaimen", "GameManager:CreateBoss", "spine guanmen", "GameManager:DoorCloseComplete");
                 Assert.DoesNotContain("Door0(Clone)", p[1]);
                 Assert.Contains("sliderHp [slider 0.5]", run.Out);
                 Assert.Contains("SettlementSucDialog(Clone)", p[^1]);
-                Assert.Contains("    sliderHp [slider 0]\n", p[^1]);
+                Assert.Contains("    bloodFrame\n      sliderHp [slider 0]\n", p[^1]);
                 Assert.Equal(level, Save(run).LastestLevel);
                 Assert.DoesNotContain("Exception:", run.Log);
             }
 
-            var d = GameRun.Pieces(runs[0].Out);
+            var d = GameRun.Pieces(runs[0].Out).Skip(1).ToList();
             Assert.Contains("BoomBarrel0(Clone)", d[1]);
             InOrder(runs[0].Log, "SceneDonkeySkeleton:PrepareDizzy", "SceneDonkeySkeleton:FallAnimationComplete JumpToMid:True", "SceneDonkeySkeleton:EarlyAttack");
 
-            var g = GameRun.Pieces(runs[1].Out);
+            var g = GameRun.Pieces(runs[1].Out).Skip(1).ToList();
             Assert.Contains("BatBomb(Clone)", g[1]);
             Assert.Contains("DropBat(Clone)", g[2]);
             Assert.Contains("BatBomb(Clone)", g[3]);
             Assert.Contains("Fire(Clone)", g[5]);
 
-            var s = GameRun.Pieces(runs[2].Out);
+            var s = GameRun.Pieces(runs[2].Out).Skip(1).ToList();
             Assert.Equal(2, GameRun.Count(s[1], "SharkSoldier(Clone)"));
             Assert.Contains("Bomb(Clone)", s[1]);
             Assert.Contains("SharkSoldier(Clone)", s[3]);
