@@ -61,8 +61,18 @@ namespace Game.Tests
             public string[] Lines => lines.ToArray();
         }
 
-        /// <summary>A run on level <paramref name="level"/> (0-based), the levels before it passed.</summary>
-        private static GameRun OnLevel(int level) => new GameRun().WithSave(GameRun.PastTheGuide(level, level - 1));
+        /// <summary>A run on level <paramref name="level"/> (0-based), the levels before it passed; with
+        /// <paramref name="trialEnd"/>, role 2 is the trial role, its trial ending then (ms).</summary>
+        private static GameRun OnLevel(int level, long trialEnd = 0)
+        {
+            var save = GameRun.PastTheGuide(level, level - 1);
+            if (trialEnd != 0)
+            {
+                save.CurrentTrialRoleId = 2;
+                save.TrialRoleSkins[2] = trialEnd;
+            }
+            return new GameRun().WithSave(save);
+        }
 
 
         /// <summary>The part of the log from the first <paramref name="from"/> (after <paramref name="start"/>) to the
@@ -135,10 +145,7 @@ namespace Game.Tests
         public void Job5_TheAdGrantsAShieldThatAbsorbsOneHit()
         {
             // Role 2's trial has ended: the battle takes the owned role 1.
-            var save = GameRun.PastTheGuide(10, 9);
-            save.CurrentTrialRoleId = 2;
-            save.TrialRoleSkins[2] = 1;
-            var run = new GameRun().WithSave(save).Play(new Script(lockedFirst: true, start: "btnAd")
+            var run = OnLevel(10, trialEnd: 1).Play(new Script(lockedFirst: true, start: "btnAd")
                 .Add("wait 0.1", "tree UI/StartDialog(Clone)", "click btnStart")
                 .At(0.1, "tree UI/BattleView(Clone)")
                 // The gallops reach the bottom line at about 7.9 s and hit the hero at about 9.4 s.
@@ -345,10 +352,7 @@ namespace Game.Tests
         public void Job12_ThePauseMenuStopsTheGameAndLeadsHomeOrReplays()
         {
             // Role 2 is on a running trial: it fights instead of the owned role 1.
-            var save = GameRun.PastTheGuide(6, 5);
-            save.CurrentTrialRoleId = 2;
-            save.TrialRoleSkins[2] = 9999999999999;
-            var run = new GameRun().WithSave(save).Play(new Script(lockedFirst: true)
+            var run = OnLevel(6, trialEnd: 9999999999999).Play(new Script(lockedFirst: true)
                 // Paused while the summon circles show: no skull comes until the game goes on.
                 .At(1.15, "click btnSet").At(1.2, "tree UI/BattleView(Clone)")
                 .At(2.7, "tree World", "click btnMusic", "click btnVoice").At(2.85, "tree UI/BattleView(Clone)")
