@@ -84,10 +84,11 @@ public class AdManager : Singleton<AdManager>
             return;
         }
 
-        // Inside the cooldown the call returns without invoking the callback, so a caller waiting
-        // on it gets no reply.
+        // Inside the cooldown the callback gets Finish, as with the gates above.
         if (TimeUtils.Now - mLastShowAdTime < InterstitialAdTime)
         {
+            if (callback != null)
+                callback(AdState.Finish);
             return;
         }
 
@@ -114,13 +115,15 @@ public class AdManager : Singleton<AdManager>
         //开屏广告开关
         if (!mSplashAdOpen)
         {
-            // The closed switch and the splash cooldown return without invoking the callback, as
-            // the interstitial cooldown does.
+            // The closed switch returns without invoking the callback.
             return;
         }
 
+        // Inside the cooldown the callback gets Finish, as with the gates above.
         if (TimeUtils.Now - mLastSplashAd < SplashAdTime)
         {
+            if (callback != null)
+                callback(AdState.Finish);
             return;
         }
 

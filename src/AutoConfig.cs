@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -194,16 +195,16 @@ private void	init_config_effect(string path)
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_effect();
 		// Numbers are parsed as float and then truncated, so "3.0" and "3.9" both give id 3.
-		// Parsing follows the current culture's decimal separator.
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
+		// Parsing always takes '.' as the decimal separator, whatever the device's culture.
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
 		item.name = n.Attributes["name"].Value;
 		// The enum cast does not check the value, so a number with no named member is stored as it
 		// is.
-		item.effectType = (AutoConfig.eEffectType)(int)float.Parse(n.Attributes["effectType"].Value);
+		item.effectType = (AutoConfig.eEffectType)(int)float.Parse(n.Attributes["effectType"].Value, CultureInfo.InvariantCulture);
 		item.iconName = n.Attributes["iconName"].Value;
 		item.resName = n.Attributes["resName"].Value;
-		item.moneyType = (AutoConfig.eMoneyType)(int)float.Parse(n.Attributes["moneyType"].Value);
-		item.price = float.Parse(n.Attributes["price"].Value);
+		item.moneyType = (AutoConfig.eMoneyType)(int)float.Parse(n.Attributes["moneyType"].Value, CultureInfo.InvariantCulture);
+		item.price = float.Parse(n.Attributes["price"].Value, CultureInfo.InvariantCulture);
 		item.description = n.Attributes["description"].Value;
 		// Add throws on a duplicate id, which aborts the whole constructor.
 		o_config_effect_map.Add(item.id, item);
@@ -216,8 +217,8 @@ private void	init_config_group(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_group();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
-		item.delay = float.Parse(n.Attributes["delay"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
+		item.delay = float.Parse(n.Attributes["delay"].Value, CultureInfo.InvariantCulture);
 		item.monsterInfos = new List<oMonsterInfo>();
 		string str1=n.Attributes["monsterInfos"].Value;
 		// Format is "id,x,y;id,x,y". For example, "5,1.5,2;6,0,3" gives two entries. An empty
@@ -226,7 +227,7 @@ private void	init_config_group(string path)
 		var v1=str1.Split(new char[]{';'});
 		foreach (var s1 in v1) {
 			var v2=s1.Split(new char[]{','});
-			var item2 = new oMonsterInfo((int)float.Parse(v2[0]),float.Parse(v2[1]),float.Parse(v2[2]));
+			var item2 = new oMonsterInfo((int)float.Parse(v2[0], CultureInfo.InvariantCulture),float.Parse(v2[1], CultureInfo.InvariantCulture),float.Parse(v2[2], CultureInfo.InvariantCulture));
 			item.monsterInfos.Add(item2);
 		}
 		o_config_group_map.Add(item.id, item);
@@ -239,19 +240,19 @@ private void	init_config_level(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_level();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
 		item.name = n.Attributes["name"].Value;
 		item.waveInfo = new List<int>();
 		string str2=n.Attributes["waveInfo"].Value;
 		// A semicolon list such as "1;2;3" gives [1, 2, 3]. An empty segment throws.
 		var v2=str2.Split(new char[]{';'});
 		foreach (var s2 in v2) {
-			var item2 = (int)float.Parse(s2);
+			var item2 = (int)float.Parse(s2, CultureInfo.InvariantCulture);
 			item.waveInfo.Add(item2);
 		}
-		item.boss = (int)float.Parse(n.Attributes["boss"].Value);
-		item.summon = (int)float.Parse(n.Attributes["summon"].Value);
-		item.starSoul = (int)float.Parse(n.Attributes["starSoul"].Value);
+		item.boss = (int)float.Parse(n.Attributes["boss"].Value, CultureInfo.InvariantCulture);
+		item.summon = (int)float.Parse(n.Attributes["summon"].Value, CultureInfo.InvariantCulture);
+		item.starSoul = (int)float.Parse(n.Attributes["starSoul"].Value, CultureInfo.InvariantCulture);
 		o_config_level_map.Add(item.id, item);
 	}
 }
@@ -262,22 +263,21 @@ private void	init_config_monster(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_monster();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
 		item.name = n.Attributes["name"].Value;
-		item.enemyType = (AutoConfig.eEnemyType)(int)float.Parse(n.Attributes["enemyType"].Value);
-		item.hp = float.Parse(n.Attributes["hp"].Value);
-		item.speed = float.Parse(n.Attributes["speed"].Value);
-		item.soul = (int)float.Parse(n.Attributes["soul"].Value);
+		item.enemyType = (AutoConfig.eEnemyType)(int)float.Parse(n.Attributes["enemyType"].Value, CultureInfo.InvariantCulture);
+		item.hp = float.Parse(n.Attributes["hp"].Value, CultureInfo.InvariantCulture);
+		item.speed = float.Parse(n.Attributes["speed"].Value, CultureInfo.InvariantCulture);
+		item.soul = (int)float.Parse(n.Attributes["soul"].Value, CultureInfo.InvariantCulture);
 		item.iconName = n.Attributes["iconName"].Value;
 		item.resName = n.Attributes["resName"].Value;
-		item.qteHp = float.Parse(n.Attributes["qteHp"].Value);
+		item.qteHp = float.Parse(n.Attributes["qteHp"].Value, CultureInfo.InvariantCulture);
 		item.stageHp = new List<float>();
 		string str3=n.Attributes["stageHp"].Value;
 		var v3=str3.Split(new char[]{';'});
 		foreach (var s3 in v3) {
-			// Each value is truncated to int before it is stored as float, so "12.5;30" gives [12,
-			// 30].
-			var item2 = (int)float.Parse(s3);
+			// "12.5;30" gives [12.5, 30].
+			var item2 = float.Parse(s3, CultureInfo.InvariantCulture);
 			item.stageHp.Add(item2);
 		}
 		item.description = n.Attributes["description"].Value;
@@ -291,7 +291,7 @@ private void	init_config_role(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_role();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
 		item.name = n.Attributes["name"].Value;
 		item.iconName = n.Attributes["iconName"].Value;
 		item.resName = n.Attributes["resName"].Value;
@@ -310,8 +310,8 @@ private void	init_config_role(string path)
 			var item2 = s4;
 			item.soundName.Add(item2);
 		}
-		item.moneyType = (AutoConfig.eMoneyType)(int)float.Parse(n.Attributes["moneyType"].Value);
-		item.price = float.Parse(n.Attributes["price"].Value);
+		item.moneyType = (AutoConfig.eMoneyType)(int)float.Parse(n.Attributes["moneyType"].Value, CultureInfo.InvariantCulture);
+		item.price = float.Parse(n.Attributes["price"].Value, CultureInfo.InvariantCulture);
 		item.description = n.Attributes["description"].Value;
 		o_config_role_map.Add(item.id, item);
 	}
@@ -323,9 +323,9 @@ private void	init_config_sign(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_sign();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
 		item.name = n.Attributes["name"].Value;
-		item.moonCoin = (int)float.Parse(n.Attributes["moonCoin"].Value);
+		item.moonCoin = (int)float.Parse(n.Attributes["moonCoin"].Value, CultureInfo.InvariantCulture);
 		o_config_sign_map.Add(item.id, item);
 	}
 }
@@ -336,11 +336,11 @@ private void	init_config_task(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_task();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
-		item.type = (AutoConfig.eTaskType)(int)float.Parse(n.Attributes["type"].Value);
-		item.monsterId = (int)float.Parse(n.Attributes["monsterId"].Value);
-		item.num = (int)float.Parse(n.Attributes["num"].Value);
-		item.moonCoin = float.Parse(n.Attributes["moonCoin"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
+		item.type = (AutoConfig.eTaskType)(int)float.Parse(n.Attributes["type"].Value, CultureInfo.InvariantCulture);
+		item.monsterId = (int)float.Parse(n.Attributes["monsterId"].Value, CultureInfo.InvariantCulture);
+		item.num = (int)float.Parse(n.Attributes["num"].Value, CultureInfo.InvariantCulture);
+		item.moonCoin = float.Parse(n.Attributes["moonCoin"].Value, CultureInfo.InvariantCulture);
 		item.name = n.Attributes["name"].Value;
 		item.description = n.Attributes["description"].Value;
 		o_config_task_map.Add(item.id, item);
@@ -353,17 +353,17 @@ private void	init_config_wave(string path)
 	XmlNode rootnode = node.SelectSingleNode("root");
 	for(XmlNode n  = rootnode.FirstChild ; n !=null ; n = n.NextSibling){
 		var item = new AutoConfig.o_config_wave();
-		item.id = (int)float.Parse(n.Attributes["id"].Value);
+		item.id = (int)float.Parse(n.Attributes["id"].Value, CultureInfo.InvariantCulture);
 		item.groups = new List<int>();
 		string str5=n.Attributes["groups"].Value;
 		// Group ids use the same "1;2;3" list format, and an empty segment throws.
 		var v5=str5.Split(new char[]{';'});
 		foreach (var s5 in v5) {
-			var item2 = (int)float.Parse(s5);
+			var item2 = (int)float.Parse(s5, CultureInfo.InvariantCulture);
 			item.groups.Add(item2);
 		}
-		item.darts = (int)float.Parse(n.Attributes["darts"].Value);
-		item.findMonster = (int)float.Parse(n.Attributes["findMonster"].Value);
+		item.darts = (int)float.Parse(n.Attributes["darts"].Value, CultureInfo.InvariantCulture);
+		item.findMonster = (int)float.Parse(n.Attributes["findMonster"].Value, CultureInfo.InvariantCulture);
 		o_config_wave_map.Add(item.id, item);
 	}
 }

@@ -111,6 +111,7 @@ public class CollectCtrl : Singleton<CollectCtrl>
         {
             mStorageData.CurrentTrialRoleId = 0;
         }
+        StorageManager.Instance.DataChange = true;
         if (mCollectDialog)
         {
             mCollectDialog.UpdateDialog();
@@ -204,6 +205,7 @@ public class CollectCtrl : Singleton<CollectCtrl>
         {
             CollectEffectInfos.Add(id);
         }
+        StorageManager.Instance.DataChange = true;
         if (mCollectDialog)
         {
             mCollectDialog.UpdateDialog();

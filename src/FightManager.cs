@@ -346,9 +346,9 @@ public class FightManager : Singleton<FightManager>
 
         if (mSummon)
         {
-            // The summon is released but not removed from mSceneEntitys here, because it is never
-            // placed in mEnemys.
             mSummon.Release();
+            mSceneEntitys.Remove(mSummon.transform);
+            mSummon = null;
         }
         
         mBombEnemys.Clear();
@@ -633,11 +633,11 @@ public class FightManager : Singleton<FightManager>
                 {
                     // 完美击杀
                     Singleton<GameManager>.Instance.AddFbSoul(mKillSoul);
-                    mKillSoul = 0;
                     
                     // 完美击杀发送事件通知
                     Singleton<EventManager>.Instance.Fire(eEventType.FbPerfectKill, se.transform.localPosition);
                 }
+                mKillSoul = 0;
                 // 完美击杀结束, 下一波继续生效
                 mPerfactKill = true;
             }

@@ -109,10 +109,8 @@ public class TaskManager : Singleton<TaskManager>
         foreach (var config in mBombKillTasks)
         {
             AchieveStateInfo achieveStateInfo;
-            // Unlike kill tasks, this does not create a record. Bomb-kill progress is tracked only
-            // once the task's record already exists, for example after GetAchieveStateInfo has
-            // been called for it.
-            if (storageData.AchieveStateInfos.TryGetValue(config.id, out achieveStateInfo))
+            // As with kill tasks, the task's record is created on the first bomb kill.
+            if (GetAchieveStateInfo(config.id, out achieveStateInfo))
             {
                 if (achieveStateInfo.currentNum < config.num)
                 {
@@ -130,7 +128,7 @@ public class TaskManager : Singleton<TaskManager>
         foreach (var config in mPrefectTasks)
         {
             AchieveStateInfo achieveStateInfo;
-            if (storageData.AchieveStateInfos.TryGetValue(config.id, out achieveStateInfo))
+            if (GetAchieveStateInfo(config.id, out achieveStateInfo))
             {
                 if (achieveStateInfo.currentNum < config.num)
                 {

@@ -263,6 +263,8 @@ namespace Game.Tests
             Assert.Contains("GameManager:LevelScrollComplete", run.Log);
             var save = JsonConvert.DeserializeObject<StorageData>(run.Save);
             Assert.Equal((11, 10, 2, souls, 2f * souls), (save.CurrentLevel, save.LastestLevel, save.LevelStars[10], save.BestScores[10], save.SoulCoin));
+            // Its perfect clears count for the perfect-clear achievement, though the collection was never opened.
+            Assert.True(save.AchieveStateInfos[4].currentNum > 0);
             Assert.DoesNotContain("Exception:", run.Log);
 
             // Level 2: won after the bomb hurt the hero; Replay (once the souls are counted) starts it again.

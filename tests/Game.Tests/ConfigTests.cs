@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using ValroVo;
@@ -35,9 +36,12 @@ namespace Game.Tests
             Assert.All(config.o_config_task_map.Values, t => Assert.True(Enum.IsDefined(t.type), $"task {t.id}"));
         }
 
+        /// <summary>On a device whose culture writes decimals with a comma the tables read the same.</summary>
         [Fact]
         public void ListsAndNumbersParseInTheTableFormats()
         {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var tables = new Dictionary<string, string>
             {
                 ["group"] = "<item id=\"3.9\" delay=\"250\" monsterInfos=\"1001,-1.5,700;1002,0,850\"/>",
@@ -46,19 +50,27 @@ namespace Game.Tests
                 ["monster"] = "<item id=\"2002\" name=\"n\" enemyType=\"101\" hp=\"30\" speed=\"80\" soul=\"50\" iconName=\"i\" resName=\"r\" qteHp=\"0\" stageHp=\"12.5;30\" description=\"d\"/>",
                 ["role"] = "<item id=\"1\" name=\"n\" iconName=\"i\" resName=\"r\" standAni=\"s\" attackAni=\"a\" attackReverseAni=\"ar\" shootAni=\"sh\" killAni=\"k\" dartsName=\"d\" soundName=\"hero_0;hero_1\" moneyType=\"1\" price=\"20\" description=\"d\"/>",
             };
-            var config = new AutoConfig("Config", (path, name) =>
+            AutoConfig config;
+            try
             {
-                var doc = new XmlDocument();
-                doc.LoadXml("<root>" + tables.GetValueOrDefault(name, "") + "</root>");
-                return doc;
-            });
+                config = new AutoConfig("Config", (path, name) =>
+                {
+                    var doc = new XmlDocument();
+                    doc.LoadXml("<root>" + tables.GetValueOrDefault(name, "") + "</root>");
+                    return doc;
+                });
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             var group = config.o_config_group_map[3];
             Assert.Equal(new[] { (1001, -1.5f, 700f), (1002, 0f, 850f) }, group.monsterInfos.Select(m => (m._id, m._x, m._y)));
             Assert.Equal(new[] { 2, 1, 3 }, config.o_config_level_map[0].waveInfo);
             Assert.Equal(new[] { 7, 1 }, config.o_config_wave_map[7].groups);
             var monster = config.o_config_monster_map[2002];
             Assert.Equal(AutoConfig.eEnemyType.DragonSkeleton, monster.enemyType);
-            Assert.Equal(new[] { 12f, 30f }, monster.stageHp);
+            Assert.Equal(new[] { 12.5f, 30f }, monster.stageHp);
             var role = config.o_config_role_map[1];
             Assert.Equal(new[] { "hero_0", "hero_1" }, role.soundName);
             Assert.Equal(AutoConfig.eMoneyType.MoonCoin, role.moneyType);
