@@ -73,8 +73,9 @@ namespace ValroVo
 			mLevel = -1;
 			mName = "";
 			// Sets the entries to null but keeps the array length, so WaveInfos must be rebuilt
-			// before it is indexed.
-			Array.Clear(mWaveInfos, 0, mWaveInfos.Length);
+			// before it is indexed. An object made for a level missing from the config has none.
+			if (mWaveInfos != null)
+				Array.Clear(mWaveInfos, 0, mWaveInfos.Length);
 		}
 	}
 }

@@ -192,10 +192,9 @@ namespace ValroVo
             if (mDelayCreateFlag)
             {
                 CreateOneObject();
-                // Uses an exact match against mRetainThreshold, so initialisation finishes only
-                // when the count lands on that value. With a threshold of 0, the first tick
-                // creates one object and the count never matches.
-                if (mObjectCurCount == mRetainThreshold)
+                // Initialisation finishes once the count reaches mRetainThreshold, objects rented
+                // meanwhile included. With a threshold of 0, the first tick creates one object.
+                if (mObjectCurCount >= mRetainThreshold)
                 {
                     mInited = true;
                 }

@@ -29,14 +29,21 @@ namespace Game.Tests
         public void FireNextFrameWaitsForTheNextUpdateAndFiresOnce()
         {
             var got = new List<object>();
-            var bound = mEvents.Bind(eEventType.WaveChange, args => got.Add(args[0]));
+            // A handler may queue the event again: it fires on the following update.
+            var bound = mEvents.Bind(eEventType.WaveChange, args =>
+            {
+                got.Add(args[0]);
+                if ((int) args[0] == 2) mEvents.FireNextFrame(eEventType.WaveChange, 3);
+            });
             try
             {
                 mEvents.FireNextFrame(eEventType.WaveChange, 2);
                 Assert.Empty(got);
                 mEvents.OnUpdate();
-                mEvents.OnUpdate();
                 Assert.Equal(new object[] { 2 }, got);
+                mEvents.OnUpdate();
+                mEvents.OnUpdate();
+                Assert.Equal(new object[] { 2, 3 }, got);
             }
             finally
             {

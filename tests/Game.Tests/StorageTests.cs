@@ -86,10 +86,11 @@ namespace Game.Tests
         public void LevelInfoBuildsItsWavesAndGroupsFromTheConfig()
         {
             var config = Singleton<ConfigManager>.Instance.GetConfig();
-            var info = new LevelInfo(0);
+            // Made first for the level after the last, which the config lacks.
+            var info = new LevelInfo(Global.LevelCount.Sum());
             for (int level = 0; level < Global.LevelCount.Sum(); level++)
             {
-                if (level > 0) info.ChangeLevel(level);
+                info.ChangeLevel(level);
                 var lc = config.o_config_level_map[level];
                 Assert.Equal((level, lc.boss == 1, lc.summon == 1, lc.starSoul), (info.Level, info.IsBoss, info.IsSummon, info.StarSoul));
                 Assert.Equal(lc.waveInfo.Count, info.WaveInfos.Length);

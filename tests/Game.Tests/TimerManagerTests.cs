@@ -31,15 +31,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LoopRunsOncePerUpdateSkippingMissedRunsUntilCleared()
+        public void LoopRunsOncePerUpdateSkippingMissedRunsOrCatchingUpUntilCleared()
         {
-            int loop = 0, group = 0;
+            int loop = 0, group = 0, caughtUp = 0;
             delITimerHander tick = _ => loop++;
             TimerManager.Loop(eTimerName.EnemyAI, 20, tick);
             TimerManager.Loop(eTimerName.FrameAnimation, 20, _ => group++);
+            TimerManager.Loop(eTimerName.QteGameCountdown, 20, _ => caughtUp++, null, true, true);
             Thread.Sleep(110);
             mTimers.OnUpdate();
             Assert.Equal((1, 1), (loop, group));
+            Assert.True(caughtUp >= 4, caughtUp.ToString());
             Thread.Sleep(40);
             mTimers.OnUpdate();
             Assert.Equal((2, 2), (loop, group));
@@ -84,6 +86,20 @@ namespace Game.Tests
             Thread.Sleep(120);
             mTimers.OnUpdate();
             Assert.Equal(1, timed);
+        }
+
+        [Fact]
+        public void CallLaterRunsEveryQueuedCallbackOnALaterUpdateAndOneMayQueueItselfAgain()
+        {
+            var later = Singleton<LaterManager>.Instance;
+            later.OnStart();
+            int again = 0, other = 0;
+            delITimerHander repeat = null;
+            repeat = _ => { if (++again < 3) later.CallLater(repeat); };
+            later.CallLater(repeat);
+            later.CallLater(_ => other++);
+            for (int i = 0; i < 6; i++) mTimers.OnUpdate();
+            Assert.Equal((3, 1), (again, other));
         }
 
         /// <summary>GAPS §2.1: a purge recycling a spent timer must not unregister the live one sharing its key.</summary>

@@ -86,10 +86,11 @@ namespace ValroVo.Animation
         }
         
         /// <summary>
-        /// Only resets the resource name; mIndex and the loaded sprites are kept.
+        /// Stops the frame timer and resets the resource name; mIndex and the loaded sprites are kept.
         /// </summary>
         public void Clear()
         {
+            TimerManager.Clear(eTimerName.FrameAnimation, OnUpdate);
             mRealResName = "";
         }
     }

@@ -8,19 +8,20 @@ namespace ValroVo.MEvent
         private readonly Dictionary<eEventType, MyEvent> mEventDict = new Dictionary<eEventType, MyEvent>();
 
         /// <summary>
-        /// Fires the events queued by FireNextFrame, then empties the queue. Each event is looked
-        /// up again at fire time.
+        /// Empties the queue, then fires the events FireNextFrame queued before. Each event is
+        /// looked up again at fire time; one queued by a handler fires on the next update.
         /// </summary>
         public void OnUpdate()
         {
-            foreach (var fI in mNeedFireEventList)
+            var fireList = mNeedFireEventList.ToArray();
+            mNeedFireEventList.Clear();
+            foreach (var fI in fireList)
             {
                 if (mEventDict.TryGetValue(fI.EventId, out var @event))
                 {
                     @event.Fire(fI.Args);
                 }
             }
-            mNeedFireEventList.Clear();
         }
 
         public EventObject Bind(eEventType eventId, EventFunc eventFunc)

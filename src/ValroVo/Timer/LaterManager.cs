@@ -4,12 +4,12 @@ namespace ValroVo.Timer
 {
     /// <summary>
     /// Runs callbacks on the next frame through a one-frame FrameLoop. At most one pending entry
-    /// exists per delegate hash code.
+    /// exists per delegate.
     /// </summary>
     public class LaterManager:Singleton<LaterManager>
     {
         private List<LaterHandler> mLaters;
-        private Dictionary<int, uint> mHandlerKeyMap;
+        private Dictionary<delITimerHander, uint> mHandlerKeyMap;
         private Dictionary<uint, LaterHandler> mHandlerMap;
         private Stack<LaterHandler> mPool;
         private uint mMid;
@@ -20,7 +20,7 @@ namespace ValroVo.Timer
         public void OnStart()
         {
             mLaters = new List<LaterHandler>();
-            mHandlerKeyMap = new Dictionary<int, uint>();
+            mHandlerKeyMap = new Dictionary<delITimerHander, uint>();
             mHandlerMap = new Dictionary<uint, LaterHandler>();
             mPool = new Stack<LaterHandler>();
             TimerManager.FrameLoop(eTimerName.CallLater, 1, OnUpdate);
@@ -75,9 +75,11 @@ namespace ValroVo.Timer
         /// <param name="param"></param>
         private void OnUpdate(object[] param)
         {
-            // Every queued entry runs at most once, goes back to the pool, and the list is
-            // emptied.
-            foreach (var handler in mLaters)
+            // Every queued entry runs at most once and goes back to the pool. The list is emptied
+            // first, so an entry queued by a callback runs on the next update.
+            var laters = mLaters.ToArray();
+            mLaters.Clear();
+            foreach (var handler in laters)
             {
                 //将handler从监视字典中移除
                 if (mHandlerMap.ContainsKey(handler.key))
@@ -91,13 +93,12 @@ namespace ValroVo.Timer
                 }
                 mPool.Push(handler);
             }
-            mLaters.Clear();
         }
 
         private LaterHandler GetHandler(delITimerHander method)
         {
-            // Looks up by delegate hash code, then checks that the key is still pending.
-            if (!mHandlerKeyMap.TryGetValue(method.GetHashCode(), out var key))
+            // Looks up by delegate, then checks that the key is still pending.
+            if (!mHandlerKeyMap.TryGetValue(method, out var key))
                 return null;
             if (!mHandlerMap.ContainsKey(key))
                 return null;
@@ -106,12 +107,12 @@ namespace ValroVo.Timer
 
         private void AddHandler(LaterHandler handler)
         {
-            if (!mHandlerKeyMap.TryGetValue(handler.method.GetHashCode(), out var key))
+            if (!mHandlerKeyMap.TryGetValue(handler.method, out var key))
             {
-                // Keys are issued once per hash code and reused for every later request with the
-                // same hash.
+                // Keys are issued once per delegate and reused for every later request with an
+                // equal delegate.
                 key = ++mMid;
-                mHandlerKeyMap.Add(handler.method.GetHashCode(), key);
+                mHandlerKeyMap.Add(handler.method, key);
             }
             handler.key = key;
             mHandlerMap[handler.key] = handler;

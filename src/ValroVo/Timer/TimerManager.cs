@@ -280,6 +280,7 @@ namespace ValroVo.Timer
                     timer.delay = delay;
                     timer.method = method;
                     timer.args = args;
+                    timer.jumpFrame = jumpFrame;
                     // Time-based timers also count the unscaled time since the last OnUpdate. For
                     // example, mCurTime 5000, 8 units since the update and delay 300 give exeTime
                     // 5308.
@@ -298,6 +299,7 @@ namespace ValroVo.Timer
                 timer.exeTime = delay + (useFrame ? mFrame : mCurTime + TimeUtils.Now - mLastTime);
                 timer.method = method;
                 timer.args = args;
+                timer.jumpFrame = jumpFrame;
                 AddHandler(timerName, timer);
             }
 

@@ -275,9 +275,8 @@ namespace ValroVo.Utils
             //四项之一
             float angle = GetAngle(line);
             EDir dir = EDir.Invalid;
-            // Exactly 45 degrees matches no branch and returns Invalid; 135, 225 and 315 fall to
-            // the lower sector.
-            if (angle > 315 || angle < 45)
+            // 45, 135, 225 and 315 fall to the lower sector.
+            if (angle > 315 || angle <= 45)
                 dir = EDir.Right;
             else if (angle > 45 && angle <= 135)
                 dir = EDir.Up;

@@ -66,9 +66,9 @@ namespace ValroVo.Utils
         public static bool IsToday(long timeStamp)
         {
             //将时间戳转为本地日期对象
-            System.DateTime startTime = System.TimeZoneInfo.ConvertTime(new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc), System.TimeZoneInfo.Local);
+            System.DateTime startTime = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
             // Takes milliseconds, truncated to seconds, and compares the local calendar day.
-            System.DateTime dt = startTime.AddSeconds(timeStamp / 1000);
+            System.DateTime dt = startTime.AddSeconds(timeStamp / 1000).ToLocalTime();
 
             //当前时间
             System.DateTime currentTime = System.DateTime.Now;
