@@ -138,6 +138,7 @@ namespace Game.Tests
             var g = GameRun.Pieces(runs[1].Out).Skip(1).ToList();
             Assert.Contains("BatBomb(Clone)", g[1]);
             Assert.Contains("DropBat(Clone)", g[2]);
+            Assert.Contains("SpineNode1 spine dizzy", runs[1].Log);   // the bat's shown node plays its dizzy loop
             Assert.Contains("BatBomb(Clone)", g[3]);
             Assert.Contains("Fire(Clone)", g[5]);
 

@@ -67,7 +67,7 @@ namespace ValroVo.SceneObj
             {
                 SpineNode.gameObject.SetActive(false);
                 SpineNode1.gameObject.SetActive(true);
-                SpineNode.GetComponent<SkeletonGraphic>().AnimationState
+                SpineNode1.GetComponent<SkeletonGraphic>().AnimationState
                     .SetAnimation(0, "dizzy", true);
                 //允许碰撞判断
                 mCanCollision = true;
