@@ -178,5 +178,17 @@ namespace Game.Tests
             Assert.Equal(7, Save(run).LastestLevel);
             Assert.DoesNotContain("Exception:", run.Log);
         }
+
+        [Fact]
+        public void ASecondPauseInOneSummonPhaseKeepsTheRestOfIt()
+        {
+            // Level 7's first 5 s summon phase runs from about 5.5 s: paused 2 s, then again 0.5 s, it
+            // ends at about 13 s (play time 5 s), so at 12 s the group is still being summoned.
+            var run = SaveAt(6, 0).Play("wait 1", "click LoginView(Clone)/btnNext", "wait 1", "click levelOpen(Clone)", "wait 0.5",
+                "click StartDialog(Clone)/btnStartGray", "wait 6", "click btnSet", "wait 2", "click btnSet", "wait 0.5", "click btnSet",
+                "wait 0.5", "click btnSet", "wait 3", "tree World");
+            Assert.Contains("SummonProgress(Clone)", GameRun.Pieces(run.Out, "World").Single());
+            Assert.DoesNotContain("Exception:", run.Log);
+        }
     }
 }

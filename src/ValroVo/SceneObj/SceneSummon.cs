@@ -158,8 +158,10 @@ namespace ValroVo.SceneObj
         {
             if (mSummonProgressSurplus > 0)
             {
-                // Restarts the summon timer with only the time that was left at pause, so a pause
-                // never lengthens or shortens the 5000 ms phase.
+                // Restarts the summon timer with only the time that was left at pause, and moves the
+                // start time on by the paused span, so a pause never lengthens or shortens the
+                // 5000 ms phase.
+                mSummonProgressTime = TimeUtils.Now + mSummonProgressSurplus - SummonProgressDuration;
                 TimerManager.Once(eTimerName.MonsterSummonProgress, (uint)(mSummonProgressSurplus), true, SummonProgressOver);
             }
             
