@@ -362,7 +362,8 @@ namespace Game.Tests
                 .At(5.6, "click btnSet", "click BattleView(Clone)/btnReplay").At(7.2, "tree")
                 // The replayed wave's two skulls, cut in one streak: "perfect".
                 .At(7.6, "touch 290 1600").At(8.1, "touch 790 1560").At(8.3, "tree UI/BattleView(Clone)")
-                .At(8.5, "click btnSet", "click BattleView(Clone)/btnHome").At(9.5, "tree UI").Lines);
+                // Home while the skulls' soul coins fly (from 1 s after each kill): they go with the hero.
+                .At(9.3, "click btnSet", "click BattleView(Clone)/btnHome").At(10.3, "tree UI").Lines);
 
             var hud = GameRun.Pieces(run.Out, "BattleView(Clone)");
             Assert.Matches("^BattleView\\(Clone\\)\n  btnPause \\[button\\]\n", hud[0]);

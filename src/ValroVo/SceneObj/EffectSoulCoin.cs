@@ -31,10 +31,11 @@ namespace ValroVo.SceneObj
         {
             mTime = Mathf.Clamp(mTime, 0, 1f);
             // The third control point is read every frame, so the coin's curve bends toward the
-            // hero wherever the hero currently stands.
+            // hero wherever the hero currently stands; with no hero it ends at its second point.
+            var hero = Singleton<FightManager>.Instance.CurrentHero;
             var points = new[]
             {
-                mPositions[0], mPositions[1], Singleton<FightManager>.Instance.CurrentHero.transform.localPosition
+                mPositions[0], mPositions[1], hero ? hero.transform.localPosition : mPositions[1]
             };
             transform.localPosition = GameMath.GetCurvePointByBernstein(points, mTime);
             // mTime advances 1.5 per second, so the flight lasts about 0.67 seconds; the clamp
