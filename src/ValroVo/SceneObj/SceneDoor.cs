@@ -46,11 +46,11 @@ namespace ValroVo.SceneObj
         }
 
         /// <summary>
-        /// Idle loops are not set here: PlayAnimation defaults loop to false.
+        /// Idle loops until the next open or close (PlayAnimation defaults loop to false).
         /// </summary>
         public void PlayAnimationIdle()
         {
-            PlayAnimation("idle");
+            PlayAnimation("idle", true);
             effectIdle.PlayEffect();
         }
 
