@@ -233,9 +233,8 @@ namespace ValroVo.SceneObj
         /// </summary>
         public void EnterDizzyState()
         {
-            // Clears DropBatClear under the Count timer name, while DropBat schedules it under
-            // BossDragonDropBatClear.
-            TimerManager.Clear(eTimerName.Count, DropBatClear);
+            // Clears the pending DropBatClear that DropBat scheduled, so no fire follows the stun.
+            TimerManager.Clear(eTimerName.BossDragonDropBatClear, DropBatClear);
 
             StopAllEffect();
 
