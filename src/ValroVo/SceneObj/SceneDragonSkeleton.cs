@@ -192,6 +192,7 @@ namespace ValroVo.SceneObj
             TimerManager.Clear(eTimerName.BossDragonDropBatClear, DropBatClear);
             TimerManager.Clear(eTimerName.BossDragonSpittingFire, OnSpittingFire);
             TimerManager.Clear(eTimerName.BossDragonDizzy, LeaveDizzyState);
+            TimerManager.ClearAll(eTimerName.BossDragonResumeThorns);
         }
 
         protected override void TrackEntryDelegate(Spine.TrackEntry trackEntry)
