@@ -43,8 +43,8 @@ namespace ValroVo.SceneObj
             }
             else
             {
-                // Adds a handler on every init; if the same skeleton is reused, TrackEntryDelegate
-                // can be attached more than once.
+                // Removed first so a pooled reuse on the same skeleton keeps a single handler.
+                mAnimation.AnimationState.Complete -= TrackEntryDelegate;
                 mAnimation.AnimationState.Complete += TrackEntryDelegate;
             }
             // Bosses start invincible with thorns off; subclasses lift invincibility when ready.
