@@ -292,6 +292,7 @@ namespace ValroVo.SceneObj
                 TimerManager.Clear(eTimerName.BossBrownSharkTrackPlayer, OnTrackPlayer);
                 TimerManager.Clear(eTimerName.BossBrownSharkCheckPlayer, OnCheckPlayer);
                 TimerManager.Clear(eTimerName.BossBrownSharkCheckBomb, OnCheckBomb);
+                transform.DOKill();
                 ClearAllBombs();
                 // Touching the hero ends the chase without a stun. The boss goes back to the
                 // attack point and starts a new summon cycle.
