@@ -274,8 +274,9 @@ namespace ValroVo.SceneObj
             var src = Singleton<FightManager>.Instance.CurrentHero.transform.localPosition;
             var des = src - transform.localPosition;
             // The duration is scaled by distance to give a steady speed of about 360 units per
-            // second. Example: 720 units away takes a 2 s tween. A new tween is started every 200
-            // ms.
+            // second. Example: 720 units away takes a 2 s tween. A new tween replaces the last one
+            // every 200 ms.
+            transform.DOKill();
             transform.DOLocalMove(src, des.magnitude / 360);
         }
 
