@@ -66,6 +66,8 @@ namespace ValroVo.SceneObj
         /// </summary>
         private bool mAttackFlag;
 
+        private EventObject EnemyDieEvent;
+
         public override void InitEnemyInfo(int enemyId, Vector2 position, AutoConfig.o_config_monster config)
         {
             Debug.LogFormat("{0}:InitEnemyInfo", GetType().Name);
@@ -78,8 +80,8 @@ namespace ValroVo.SceneObj
             var tmpInfo = JsonConvert.DeserializeObject<BrownSharkSkillInfos>(textAsset.text);
             mSkillInfo = tmpInfo.skillInfo;
             // Fires for every enemy death, including this boss's own. OnSoldierDie filters by the
-            // keys in mSoldierIds.
-            Singleton<EventManager>.Instance.Bind(eEventType.EnemyDie, OnSoldierDie);
+            // keys in mSoldierIds. Unbound in OnRelease.
+            EnemyDieEvent = Singleton<EventManager>.Instance.Bind(eEventType.EnemyDie, OnSoldierDie);
             PlayAnimationIdle();
         }
 
@@ -192,6 +194,7 @@ namespace ValroVo.SceneObj
         protected override void OnRelease()
         {
             base.OnRelease();
+            Singleton<EventManager>.Instance.UnBind(EnemyDieEvent);
             // Stops every pending timer that would call back into this released object.
             TimerManager.Clear(eTimerName.EnemyDeathOver, OnEnemyDeathOver);
             TimerManager.Clear(eTimerName.BossBrownSharkDelayCastSkill, CastSkill);
