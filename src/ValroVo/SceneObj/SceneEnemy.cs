@@ -396,7 +396,7 @@ namespace ValroVo.SceneObj
             mAlive = false;
             mInQteGame = false;
 
-            // The walk tween is stopped so OnMoveComplete cannot fire after death.
+            // The walk or bullet-time tween is stopped so neither completion fires after death.
             if (mTween != null)
             {
                 mTween.Kill(false);
@@ -505,6 +505,7 @@ namespace ValroVo.SceneObj
             effect.transform.localPosition = new Vector3(transform.localPosition.x, 0);
             var moveY = -GameMath.GetRealSize().y / 2;
             TweenerCore<Vector3, Vector3, VectorOptions> tween = transform.DOLocalMoveY(moveY, BulletTime);
+            mTween = tween;
             tween.SetEase(Ease.Linear);
             tween.OnComplete(() =>
             {
