@@ -205,14 +205,14 @@ namespace ValroVo.SceneObj
             Debug.LogFormat("{0}:BeAttacked",GetType().Name);
 
             // The slide pauses for 1 s, and the resume timer reads the field when it fires, so it
-            // resumes whichever sequence is stored then.
+            // resumes whichever sequence is stored then, if a kill or darts move left one.
             if (mMoveTweenSeq != null)
             {
                 mMoveTweenSeq.Pause();
                 TimerManager.Once(eTimerName.PlayerMoveResume, 1000, true,
                     ((object[] param) =>
                     {
-                        mMoveTweenSeq.Play();
+                        mMoveTweenSeq?.Play();
                     }));
             }
 
