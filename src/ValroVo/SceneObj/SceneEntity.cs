@@ -10,7 +10,7 @@ namespace ValroVo.SceneObj
         /// <summary>
         ///     唯一主键
         /// </summary>
-        private readonly int mSceneObjKey;
+        private int mSceneObjKey;
 
         /// <summary>
         ///     实体名称
@@ -25,18 +25,17 @@ namespace ValroVo.SceneObj
         protected bool mIsDestory;
 
         /// <summary>
-        /// The key is taken in the constructor, so every instance, including ones Unity creates,
-        /// draws a new key from SceneManager.
+        /// Unity may run the constructor for throwaway instances and off the main thread, so the
+        /// key is drawn from SceneManager on first use of SceneObjKey instead.
         /// </summary>
         public SceneEntity()
         {
-            mSceneObjKey = Singleton<SceneManager>.Instance.GenSceneKey();
             mSceneObjType = ESceneBaseType.Unknown;
             mIsDestory = false;
         }
 
         //对象唯一标识
-        public int SceneObjKey => mSceneObjKey;
+        public int SceneObjKey => mSceneObjKey != 0 ? mSceneObjKey : (mSceneObjKey = Singleton<SceneManager>.Instance.GenSceneKey());
 
         public string EntityName => mEntityName;
 
