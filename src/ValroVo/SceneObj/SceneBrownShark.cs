@@ -66,6 +66,8 @@ namespace ValroVo.SceneObj
         /// </summary>
         private bool mAttackFlag;
 
+        private EventObject EnemyDieEvent;
+
         public override void InitEnemyInfo(int enemyId, Vector2 position, AutoConfig.o_config_monster config)
         {
             Debug.LogFormat("{0}:InitEnemyInfo", GetType().Name);
@@ -78,8 +80,8 @@ namespace ValroVo.SceneObj
             var tmpInfo = JsonConvert.DeserializeObject<BrownSharkSkillInfos>(textAsset.text);
             mSkillInfo = tmpInfo.skillInfo;
             // Fires for every enemy death, including this boss's own. OnSoldierDie filters by the
-            // keys in mSoldierIds.
-            Singleton<EventManager>.Instance.Bind(eEventType.EnemyDie, OnSoldierDie);
+            // keys in mSoldierIds. Unbound in OnRelease.
+            EnemyDieEvent = Singleton<EventManager>.Instance.Bind(eEventType.EnemyDie, OnSoldierDie);
             PlayAnimationIdle();
         }
 
@@ -192,6 +194,7 @@ namespace ValroVo.SceneObj
         protected override void OnRelease()
         {
             base.OnRelease();
+            Singleton<EventManager>.Instance.UnBind(EnemyDieEvent);
             // Stops every pending timer that would call back into this released object.
             TimerManager.Clear(eTimerName.EnemyDeathOver, OnEnemyDeathOver);
             TimerManager.Clear(eTimerName.BossBrownSharkDelayCastSkill, CastSkill);
@@ -274,8 +277,9 @@ namespace ValroVo.SceneObj
             var src = Singleton<FightManager>.Instance.CurrentHero.transform.localPosition;
             var des = src - transform.localPosition;
             // The duration is scaled by distance to give a steady speed of about 360 units per
-            // second. Example: 720 units away takes a 2 s tween. A new tween is started every 200
-            // ms.
+            // second. Example: 720 units away takes a 2 s tween. A new tween replaces the last one
+            // every 200 ms.
+            transform.DOKill();
             transform.DOLocalMove(src, des.magnitude / 360);
         }
 
@@ -292,6 +296,7 @@ namespace ValroVo.SceneObj
                 TimerManager.Clear(eTimerName.BossBrownSharkTrackPlayer, OnTrackPlayer);
                 TimerManager.Clear(eTimerName.BossBrownSharkCheckPlayer, OnCheckPlayer);
                 TimerManager.Clear(eTimerName.BossBrownSharkCheckBomb, OnCheckBomb);
+                transform.DOKill();
                 ClearAllBombs();
                 // Touching the hero ends the chase without a stun. The boss goes back to the
                 // attack point and starts a new summon cycle.

@@ -192,6 +192,7 @@ namespace ValroVo.SceneObj
             TimerManager.Clear(eTimerName.BossDragonDropBatClear, DropBatClear);
             TimerManager.Clear(eTimerName.BossDragonSpittingFire, OnSpittingFire);
             TimerManager.Clear(eTimerName.BossDragonDizzy, LeaveDizzyState);
+            TimerManager.ClearAll(eTimerName.BossDragonResumeThorns);
         }
 
         protected override void TrackEntryDelegate(Spine.TrackEntry trackEntry)
@@ -233,9 +234,8 @@ namespace ValroVo.SceneObj
         /// </summary>
         public void EnterDizzyState()
         {
-            // Clears DropBatClear under the Count timer name, while DropBat schedules it under
-            // BossDragonDropBatClear.
-            TimerManager.Clear(eTimerName.Count, DropBatClear);
+            // Clears the pending DropBatClear that DropBat scheduled, so no fire follows the stun.
+            TimerManager.Clear(eTimerName.BossDragonDropBatClear, DropBatClear);
 
             StopAllEffect();
 
