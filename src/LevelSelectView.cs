@@ -126,10 +126,10 @@ public class LevelSelectView : ViewBase
 		{
 			var count = mLevelCount[i];
 			var lockNode = mFrameNodes[i].Find("locked");
-			// A theme is locked when the newest level is below the theme's first global index.
-			// With counts 16 and 16 and newest level 10, theme 0 is open (0 ≤ 10) and theme 1 is
-			// locked (16 > 10).
-			var state = lastestLevel < totalLevelCount;
+			// A theme is locked when the open level (one past the newest) is below the theme's first
+			// global index. With counts 16 and 16 and newest level 10, theme 0 is open (0 ≤ 11) and
+			// theme 1 is locked (16 > 11); newest level 15 opens theme 1.
+			var state = lastestLevel + 1 < totalLevelCount;
 			mLockStates.Add(state);
 			lockNode.gameObject.SetActive(state);
 			totalLevelCount += count;
@@ -231,12 +231,12 @@ public class LevelSelectView : ViewBase
 	private void InitSprLocks()
 	{
 		var lastestLevel = Singleton<GameManager>.Instance.LastestLevel;
-		var theme = 0;
+		var theme = Global.ThemeLevelIndex.Length - 1;
 		for (var i = 0; i < Global.ThemeLevelIndex.Length; i++)
 		{
-			// Finds the first theme whose start index is above the newest level. If none is, theme
-			// stays 0.
-			if (lastestLevel >= Global.ThemeLevelIndex[i]) continue;
+			// Finds the first theme whose end index is above the open level (one past the newest).
+			// If none is, theme stays the last.
+			if (lastestLevel + 1 >= Global.ThemeLevelIndex[i]) continue;
 			theme = i;
 			break;
 		}
@@ -312,7 +312,8 @@ public class LevelSelectView : ViewBase
 							// A level with no stored stars shows as one star.
 							if (!storageData.LevelStars.TryGetValue(level, out var levelStarNum)) levelStarNum = 1;
 							var starNode = node.Find($"star{levelStarNum}");
-							if (Singleton<MoneyCtrl>.Instance.DartsCoin >= levelStarNum)
+							// The stars show only once the boss is passed, as on a passed level.
+							if (level >= lastestLevel)
 								starNode.gameObject.SetActive(false);
 							else
 								starNode.gameObject.SetActive(true);

@@ -76,6 +76,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APassedBossShowsItsStarsAndOpensTheNextTheme()
+        {
+            // Theme 0 passed to its boss (index 15), every level with 3 stars: 48 darts.
+            var save = GameRun.PastTheGuide(16, 15);
+            for (int i = 0; i < 16; i++) save.LevelStars[i] = 3;
+            var map = new GameRun().WithSave(save).Play("click btnNext", "wait 0.3", "tree UI").Out;
+
+            Assert.Matches("bossLevelOpen\\(Clone\\) \\[button\\]\n +star3\n +Text \"第16关\"", map);
+            Assert.Single(Regex.Matches(map, "frameNode\\(Clone\\)\n +locked\n"));
+            Assert.Matches("sprUnlocks0\n +sprUnlocks1\n +sprLocks2\n", map);
+        }
+
+        [Fact]
         public void AnOpenLevelOpensTheStartDialogALockedOneNothing()
         {
             var run = PastTheGuide().Play("click btnNext", "wait 0.3",
