@@ -58,11 +58,13 @@ public class ButtonEx : Button
     }
 
     /// <summary>
-    /// Replaces the immediate invoke from Button. onClick fires 0.3 s (0.15 + 0.15) later on
-    /// unscaled time, so it still fires while the game is paused.
+    /// Replaces the immediate invoke from Button, with its left-button and interactable checks.
+    /// onClick fires 0.3 s (0.15 + 0.15) later on unscaled time, so it still fires while the game
+    /// is paused.
     /// </summary>
     public override void OnPointerClick(PointerEventData eventData)
     {
+        if (eventData.button != PointerEventData.InputButton.Left || !IsInteractable()) return;
         StartCoroutine(Click());
     }
     

@@ -25,7 +25,17 @@ namespace UnityEngine.EventSystems
         {
         }
 
+        public enum InputButton
+        {
+            Left,
+            Right,
+            Middle
+        }
+
         public Vector2 delta { get; internal set; }
+
+        /// <summary>The console's pointer is always the left button.</summary>
+        public InputButton button { get; set; }
     }
 
     public interface IEventSystemHandler

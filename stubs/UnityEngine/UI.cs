@@ -54,6 +54,8 @@ namespace UnityEngine.UI
             set => mTransition = value;
         }
 
+        public virtual bool IsInteractable() => mInteractable;
+
         public virtual void OnPointerUp(PointerEventData eventData)
         {
         }
