@@ -64,7 +64,7 @@ public abstract class QteGameBaseView : ViewBase
         }
 
         // If the title is not tapped, the game starts on its own after 1000 ms; OnClickSprTitle
-        // removes its own listener, so the tap no longer fires it.
+        // removes its own listener and clears this timer, so the title start runs once.
         ValroVo.Timer.TimerManager.Once(ValroVo.Timer.eTimerName.QteSprTitleUp, 1000, true, (a) => { OnClickSprTitle(); });
 
     }
@@ -198,6 +198,7 @@ public abstract class QteGameBaseView : ViewBase
     {
         //清除点击监听
         sprTitle.GetComponent<Button>().onClick.RemoveListener(OnClickSprTitle);
+        ValroVo.Timer.TimerManager.ClearAll(ValroVo.Timer.eTimerName.QteSprTitleUp);
 
         //标题动画开始 先播标题动画  标题动画结束后 开始倒计时 倒计时时长二十秒
         sprTitle.DOLocalMoveY(600f, 0.5f, false).SetUpdate(true).onComplete = () =>

@@ -304,7 +304,9 @@ namespace Game.Tests
             cutLines.At(7.7, "tree UI", "tree World");
 
             // Darts lie at (-300, -400), (300, -400), (-300, -700) first, then at any of six spots; the skull is at (0, 400).
-            var dartsLines = new Script().At(1.8, "touch 540 1260").At(5.0, "tree UI/QteGameDartsView(Clone)")
+            // The title is tapped before it would start the game by itself.
+            var dartsLines = new Script().At(1.8, "touch 540 1260").At(2.6, "click QteGameDartsView(Clone)/sprTitle")
+                .At(5.0, "tree UI/QteGameDartsView(Clone)")
                 .At(5.1, "swipe 240 560 300 720 2").At(5.3, "swipe 840 560 780 720 2").At(5.5, "swipe 240 260 282 414 2");
             var throws = new[] { "240 560 300 720", "540 560 540 720", "840 560 780 720", "240 260 282 414", "540 260 540 420", "840 260 798 414" };
             for (int i = 0; i < 18; i++) dartsLines.At(5.8 + 0.2 * i, "swipe " + throws[i % 6] + " 2");
@@ -339,6 +341,7 @@ namespace Game.Tests
             Assert.Contains("    Text \"", GameRun.Pieces(num.Out, "QteGameNumView(Clone)")[0]);
             Assert.Contains("  sprArrow\n", GameRun.Pieces(cut.Out, "QteGameCutView(Clone)")[0]);
             Assert.Equal(3, GameRun.Count(GameRun.Pieces(darts.Out, "QteGameDartsView(Clone)")[0], "sprKunai(Clone)"));
+            Assert.Equal(1, GameRun.Count(darts.Log, "Sound audio QteCountdown"));
 
             // Timed out: the view closed by itself with the elite skull alive and healed, so the next cut opens it again.
             Assert.DoesNotContain("QteGameClickView", GameRun.Pieces(click.Out, "UI")[0]);
