@@ -101,12 +101,12 @@ public abstract class QteGameBaseView : ViewBase
     /// </summary>
     protected void OnQteGameCountdown(params object[] param)
     {
-        // GameFail is called when no more than one tick remains. Execution then falls through, but
-        // the subtraction cannot go below zero, because mCountdownFrame is at least 15 here.
+        // GameFail is called when no more than one tick remains, and the countdown ends there.
         if (mCountdownFrame <= RefreshFrame)
         {
             //游戏失败
             GameFail();
+            return;
         }
 
         mCountdownFrame -= RefreshFrame;
