@@ -116,14 +116,6 @@ public class SettlementSucDialog : DialogBase
         
         // 数据埋点
         Singleton<DataPointCtrl>.Instance.SendRewardAdEvent(DPRewardAD.ESceneType.resultDouble, DPRewardAD.EOPType.click, "1");
-
-        // Grants the collected soul again on tap, before the ad result arrives; mGetSoul is 0
-        // until the count-up has finished.
-        Singleton<MoneyCtrl>.Instance.AddSoul(this.mGetSoul, true);
-        // 灵魂币特效
-        PlaySoulEffect();
-        // Shows double the collected amount, e.g. 35 becomes 70.
-        textScore.text = Mathf.Floor(this.mGetSoul * 2.0f).ToString();
     }
 
     private void OnClickBtnReplay()
@@ -149,9 +141,14 @@ public class SettlementSucDialog : DialogBase
                 // The finish reward is granted at most once per dialog.
                 if (mDoubleFlag) return;
                 mDoubleFlag = true;
-                int SoulGet = Singleton<GameManager>.Instance.FbSoul;
+                // The collected soul again: FbSoul until the count-up banks it, then mGetSoul.
+                float SoulGet = Singleton<GameManager>.Instance.FbSoul + this.mGetSoul;
                 
                 Singleton<MoneyCtrl>.Instance.AddSoul(SoulGet, true);
+                // 灵魂币特效
+                PlaySoulEffect();
+                // Shows double the collected amount, e.g. 35 becomes 70.
+                textScore.text = Mathf.Floor(SoulGet * 2.0f).ToString();
                 // 数据埋点
                 Singleton<DataPointCtrl>.Instance.SendRewardAdEvent(DPRewardAD.ESceneType.resultDouble, DPRewardAD.EOPType.done, "0");
                 break;

@@ -123,7 +123,9 @@ namespace Game.Tests
                     .At(26.8, "touch 540 1636").At(27.3, "touch 540 1596").At(27.8, "touch 540 1556").At(28.2, "tree World")
                     // Next before the souls are counted does nothing.
                     .At(31.0, "click SettlementSucDialog(Clone)/btnNext", "tree UI/SettlementSucDialog(Clone)")
-                    .At(33.5, "tree UI/SettlementSucDialog(Clone)", "click SettlementSucDialog(Clone)/btnAd", "click SettlementSucDialog(Clone)/btnNext")
+                    // The ad button tapped twice: the souls are doubled once, by the watched ad.
+                    .At(33.5, "tree UI/SettlementSucDialog(Clone)", "click SettlementSucDialog(Clone)/btnAd", "click SettlementSucDialog(Clone)/btnAd",
+                        "click SettlementSucDialog(Clone)/btnNext")
                     .At(36.0, "tree UI");
 
                 var level2 = new Script()
