@@ -180,7 +180,7 @@ public class CollectDialog : DialogBase
 
 				List<int> roleList = new List<int>();
 				// Roles that are owned or on trial follow, sorted by id. A role that is both owned
-				// and on trial is added twice, so it shows twice.
+				// and on trial is added once.
 				foreach (int i in storageData.CollectRoleInfos)
 				{
 					if (i == roleId)
@@ -190,7 +190,7 @@ public class CollectDialog : DialogBase
 
 				foreach (int i in storageData.TrialRoleSkins.Keys)
 				{
-					if (i == roleId)
+					if (i == roleId || roleList.Contains(i))
 						continue;
 					roleList.Add(i);
 				}
