@@ -380,6 +380,8 @@ public class LevelSelectView : ViewBase
 						go.transform.localPosition = data_.position;
 						go.transform.localScale = data_.scale;
 					}
+					else
+						Destroy(go);
 				}
 			}
 		}

@@ -142,6 +142,10 @@ public class StartDialog : DialogBase
                 go.transform.localPosition = prot.position;
                 go.transform.localScale = prot.scale;
             }
+            else
+            {
+                Destroy(go);
+            }
         }
     }
     
