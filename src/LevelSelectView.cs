@@ -425,8 +425,8 @@ public class LevelSelectView : ViewBase
 			return;
 		}
 
-		// The time scales with distance: one design screen height takes about 0.77 s.
-		var duration = Mathf.Abs(offset) / Global.ScreenHeight / 1.3f;
+		// The time scales with the clamped distance: one design screen height takes about 0.77 s.
+		var duration = Mathf.Abs(endPos.y - levelParent.transform.localPosition.y) / Global.ScreenHeight / 1.3f;
 		// Only the tweened path calls completeCallback; an immediate move returns without calling
 		// it.
 		levelParent.transform.DOLocalMove(endPos, duration).SetEase(Ease.Linear).onComplete = completeCallback;
