@@ -48,9 +48,9 @@ public class LevelSaveView : ViewBase
         {
             Transform bg = bgNode.GetChild(i);
             Image image = bg.GetComponent<Image>();
-            // Children without an Image are skipped, but the index still counts, so the ids can
-            // have gaps, such as bg_0, bg_2.
-            if (image)
+            // Children without an Image or its sprite are skipped, but the index still counts, so
+            // the ids can have gaps, such as bg_0, bg_2.
+            if (image && image.sprite)
             {
                 // Only the sprite name is stored, so loading back has to find the sprite by name.
                 string _imageName = image.sprite.name;
@@ -68,7 +68,7 @@ public class LevelSaveView : ViewBase
         {
             Transform environment = environmentNode.GetChild(i);
             Image image = environment.GetComponent<Image>();
-            if (image)
+            if (image && image.sprite)
             {
                 string _imageName = image.sprite.name;
                 Vector2 _size = environment.GetComponent<RectTransform>().sizeDelta;
