@@ -362,9 +362,9 @@ public class FightManager : Singleton<FightManager>
     {
         // Copy first, because ClearEnemy removes from mEnemys and would break a live enumeration.
         List<SceneEnemy> enemyList = new List<SceneEnemy>();
-        foreach (var valuePair in mEnemys.Values)
+        foreach (var enemy in mEnemys.Values)
         {
-            enemyList.Add(valuePair);
+            enemyList.Add(enemy);
         }
 
         foreach (var sceneEnemy in enemyList)
@@ -734,12 +734,12 @@ public class FightManager : Singleton<FightManager>
             return;
         }
         
-        foreach (var se in mEnemys)
+        foreach (var pair in mEnemys)
         {
             // Self-destruct happens only when every remaining enemy is a Bomb or the Summon. Any
             // other type stops the check.
-            if (se.Value.EnemyType != AutoConfig.eEnemyType.Bomb &&
-                se.Value.EnemyType != AutoConfig.eEnemyType.Summon)
+            if (pair.Value.EnemyType != AutoConfig.eEnemyType.Bomb &&
+                pair.Value.EnemyType != AutoConfig.eEnemyType.Summon)
             {
                 return;
             }
