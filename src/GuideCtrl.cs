@@ -180,8 +180,8 @@ public class GuideCtrl : Singleton<GuideCtrl>
             // Both enemies share ThirdWaveAppear, which waits until the map is empty, so the third
             // wave starts only after both are dead.
             mEnemyDeadCallbacks.Add(_enemy.SceneObjKey, ThirdWaveAppear);
-            DG.Tweening.Tweener _tweener = _enemy.transform.DOLocalMove(new Vector2(_position.x, 0), 1f, false);
-            _tweener.SetEase(DG.Tweening.Ease.Linear);
+            Tweener _tweener = _enemy.transform.DOLocalMove(new Vector2(_position.x, 0), 1f, false);
+            _tweener.SetEase(Ease.Linear);
             if (i == 0)
             {
                 _tweener.onComplete = AppearSecondGroupFinger;

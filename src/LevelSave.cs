@@ -11,7 +11,7 @@ public class LevelSave : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             // Every direct child must have LevelSaveView, or this throws.
-            transform.GetChild(i).GetComponent<global::LevelSaveView>().OutputInfo();
+            transform.GetChild(i).GetComponent<LevelSaveView>().OutputInfo();
         }
     }
 }
