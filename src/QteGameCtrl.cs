@@ -17,7 +17,7 @@ public class QteGameCtrl : Singleton<QteGameCtrl>
         get { return mInQteGame; }
     }
 
-    public void OpenQteGameClickView(int id)
+    public void OpenQteGameView(int id)
     {
         mEnemyId = id;
         mInQteGame = true;

@@ -344,7 +344,7 @@ namespace ValroVo.SceneObj
         private void QteGameEnter()
         {
             Singleton<GameManager>.Instance.OnGamePause(false);
-            Singleton<QteGameCtrl>.Instance.OpenQteGameClickView(SceneObjKey);
+            Singleton<QteGameCtrl>.Instance.OpenQteGameView(SceneObjKey);
         }
 
         //销毁盾牌
