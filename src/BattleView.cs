@@ -294,9 +294,9 @@ public class BattleView : ViewBase
     {
         // args[1] is the current value and args[2] is the total, so the slider gets a 0..1 ratio.
         // For example, 30 / 120 gives 0.25. args[0] is not used.
-        float currTime = (float)args[1];
-        float totalTime = (float)args[2];
-        sliderHp.value = currTime / totalTime;    
+        float currHp = (float)args[1];
+        float totalHp = (float)args[2];
+        sliderHp.value = currHp / totalHp;    
     }
     private void OnRoleHpChange(params object[] args)
     {
@@ -350,10 +350,10 @@ public class BattleView : ViewBase
     }
     private void OnSummonLevelBegin()
     {
-        var mfindMonsterId = GameManager.Instance.CurrentWaveInfo.FindMonster;
-        if (mfindMonsterId > 0)
+        var findMonsterId = GameManager.Instance.CurrentWaveInfo.FindMonster;
+        if (findMonsterId > 0)
         {
-            FindMonsterCtrl.Instance.OpenFindMonsterDialog(mfindMonsterId);
+            FindMonsterCtrl.Instance.OpenFindMonsterDialog(findMonsterId);
             FindMonsterCtrl.Instance.SetCloseCallback(GameManager.Instance.OnGameControlSummon);
         }
         else
@@ -431,7 +431,7 @@ public class BattleView : ViewBase
         Debug.LogFormat("{0}:OnWaveSpineComplete {1}", GetType().Name, trackEntry.Animation.Name);
         waveChange.gameObject.SetActive(false);
         
-        var mfindMonsterId = GameManager.Instance.CurrentWaveInfo.FindMonster;
+        var findMonsterId = GameManager.Instance.CurrentWaveInfo.FindMonster;
         UnityEngine.Events.UnityAction closeCallback;
         // The level intro hands control to the game's own callback. Every other clip starts the
         // next wave.
@@ -456,9 +456,9 @@ public class BattleView : ViewBase
         
         // When the wave has a find-monster dialog, the next step runs only after that dialog
         // closes.
-        if (mfindMonsterId > 0)
+        if (findMonsterId > 0)
         {
-            FindMonsterCtrl.Instance.OpenFindMonsterDialog(mfindMonsterId);
+            FindMonsterCtrl.Instance.OpenFindMonsterDialog(findMonsterId);
             FindMonsterCtrl.Instance.SetCloseCallback(closeCallback);
             return;
         }
