@@ -294,12 +294,12 @@ public class CollectDialog : DialogBase
 		switch (Singleton<CollectCtrl>.Instance.CollectType)
 		{
 			case ECollectType.Role:
-				int a = Singleton<ConfigManager>.Instance.GetConfig().o_config_role_map.Count;
-				if (a > 0)
+				int roleCount = Singleton<ConfigManager>.Instance.GetConfig().o_config_role_map.Count;
+				if (roleCount > 0)
 				{
 					// Owned count divided by configured count, for example 3 of 12 gives 0.25. An
 					// empty config shows as full so that nothing divides by zero.
-					slider.value = Singleton<CollectCtrl>.Instance.CollectRoleInfos.Count * 1f / a;
+					slider.value = Singleton<CollectCtrl>.Instance.CollectRoleInfos.Count * 1f / roleCount;
 				}
 				else
 				{
@@ -307,10 +307,10 @@ public class CollectDialog : DialogBase
 				}
 				break;
 			case ECollectType.Monster:
-				int b = Singleton<ConfigManager>.Instance.GetConfig().o_config_monster_map.Count;
-				if (b > 0)
+				int monsterCount = Singleton<ConfigManager>.Instance.GetConfig().o_config_monster_map.Count;
+				if (monsterCount > 0)
 				{
-					slider.value = Singleton<CollectCtrl>.Instance.CollectMonsterInfos.Count * 1f / b;
+					slider.value = Singleton<CollectCtrl>.Instance.CollectMonsterInfos.Count * 1f / monsterCount;
 				}
 				else
 				{
@@ -318,10 +318,10 @@ public class CollectDialog : DialogBase
 				}
 				break;
 			case ECollectType.Effect:
-				int c = Singleton<ConfigManager>.Instance.GetConfig().o_config_effect_map.Count;
-				if (c > 0)
+				int effectCount = Singleton<ConfigManager>.Instance.GetConfig().o_config_effect_map.Count;
+				if (effectCount > 0)
 				{
-					slider.value = Singleton<CollectCtrl>.Instance.CollectEffectInfos.Count * 1f / c;
+					slider.value = Singleton<CollectCtrl>.Instance.CollectEffectInfos.Count * 1f / effectCount;
 				}
 				else
 				{
@@ -329,12 +329,12 @@ public class CollectDialog : DialogBase
 				}
 				break;
 			case ECollectType.Task:
-				int d = Singleton<ConfigManager>.Instance.GetConfig().o_config_task_map.Count;
-				if (d > 0)
+				int taskCount = Singleton<ConfigManager>.Instance.GetConfig().o_config_task_map.Count;
+				if (taskCount > 0)
 				{
 					// For achievements, the obtained count from TaskManager is the numerator, not
 					// the number of items in a collection.
-					slider.value = Singleton<TaskManager>.Instance.GetAchieveObtainNum() * 1f / d;
+					slider.value = Singleton<TaskManager>.Instance.GetAchieveObtainNum() * 1f / taskCount;
 				}
 				else
 				{
