@@ -50,8 +50,8 @@ public class ButtonEx : Button
         }
 
         Vector2 zoomScale = InitScale * ZoomScale;
-        var shrink = transform.DOScale((Vector3)zoomScale, ZoomTime);
-        var enlarge = transform.DOScale((Vector3)InitScale, EnlargeTime);
+        var shrink = transform.DOScale(zoomScale, ZoomTime);
+        var enlarge = transform.DOScale(InitScale, EnlargeTime);
         Sequence sequence = DOTween.Sequence();
         sequence.Append(shrink);
         sequence.Append(enlarge);

@@ -579,7 +579,7 @@ public class CollectDialog : DialogBase
 	{
 		CollectItemAch script = item.GetComponent<CollectItemAch>();
 		// Items whose prefab lacks the component are left blank.
-		if (!(bool)script)
+		if (!script)
 			return;
 
 		if (achieveInfo.type == eTaskType.Star)

@@ -98,7 +98,7 @@ public class QteGameClickView : QteGameBaseView
 
         if (LoadHelper.LoadRes(Global.EffectScreenDirPath, "ClickGreen", out obj))
         {
-            var effectObj = GameObject.Instantiate(obj) as GameObject;
+            var effectObj = GameObject.Instantiate(obj);
 
             effectObj.transform.SetParent(gameFrame, false);
             effectObj.transform.localPosition = tSkull.localPosition;
