@@ -199,24 +199,24 @@ public class LevelSelectView : ViewBase
 		mFrameNodes.Clear();
 		for (var i = 0; i < Global.ThemeCount; i++)
 		{
-			var frameNode_ = Instantiate(frameNode);
-			frameNode_.SetParent(svFrameNode.content.transform, false);
-			frameNode_.gameObject.SetActive(true);
-			var ratio0 = Global.ScreenWidth / Global.ScreenHeight;
-			var ratio1 = Screen.width * 1f / Screen.height;
+			var themeFrame = Instantiate(frameNode);
+			themeFrame.SetParent(svFrameNode.content.transform, false);
+			themeFrame.gameObject.SetActive(true);
+			var designRatio = Global.ScreenWidth / Global.ScreenHeight;
+			var screenRatio = Screen.width * 1f / Screen.height;
 			// When the screen matches the design aspect, or is narrower than the design width, the
 			// page keeps the design size. Otherwise the height scales with the real aspect at the
 			// fixed design width.
-			if (ratio0 == ratio1 || Screen.width < Global.ScreenWidth)
-				frameNode_.GetComponent<RectTransform>().sizeDelta = new Vector2(Global.ScreenWidth, Global.ScreenHeight);
+			if (designRatio == screenRatio || Screen.width < Global.ScreenWidth)
+				themeFrame.GetComponent<RectTransform>().sizeDelta = new Vector2(Global.ScreenWidth, Global.ScreenHeight);
 			else
-				frameNode_.GetComponent<RectTransform>().sizeDelta =
+				themeFrame.GetComponent<RectTransform>().sizeDelta =
 					new Vector2(Global.ScreenWidth, Screen.height * Global.ScreenWidth / Screen.width);
-			mFrameNodes.Add(frameNode_);
+			mFrameNodes.Add(themeFrame);
 
 			// Must run in theme order: mLevels, mLevelCount, mMoveLimits and the mLevel label
 			// counter are appended in sequence and indexed by global level or theme.
-			UpdateLevelInfo(i, frameNode_);
+			UpdateLevelInfo(i, themeFrame);
 		}
 	}
 
@@ -292,8 +292,8 @@ public class LevelSelectView : ViewBase
 			var storageData = Singleton<StorageManager>.Instance.GetStorageData();
 			for (var j = 0; j < kv.Value.Count; j++)
 			{
-				var data_ = kv.Value[j];
-				var spAssetPath = data_.imageName;
+				var nodeInfo = kv.Value[j];
+				var spAssetPath = nodeInfo.imageName;
 				if (nodeName.Contains(levelNode.name))
 				{
 					var lastestLevel = Singleton<GameManager>.Instance.LastestLevel + 1;
@@ -347,7 +347,7 @@ public class LevelSelectView : ViewBase
 
 					node.gameObject.SetActive(true);
 					node.SetParent(parentNode, false);
-					node.localPosition = data_.position;
+					node.localPosition = nodeInfo.position;
 					node.gameObject.AddComponent<Button>().transition = Selectable.Transition.None;
 
 					var txtName = new GameObject {name = "Text"};
@@ -371,14 +371,14 @@ public class LevelSelectView : ViewBase
 				}
 				else
 				{
-					var go = new GameObject { name = data_.name };
+					var go = new GameObject { name = nodeInfo.name };
 					if (LoadHelper.LoadRes(Global.LevelInfoDirPath, spAssetPath, out Sprite sp))
 					{
 						go.AddComponent<Image>().sprite = sp;
 						go.transform.SetParent(parentNode, false);
-						go.GetComponent<RectTransform>().sizeDelta = data_.size;
-						go.transform.localPosition = data_.position;
-						go.transform.localScale = data_.scale;
+						go.GetComponent<RectTransform>().sizeDelta = nodeInfo.size;
+						go.transform.localPosition = nodeInfo.position;
+						go.transform.localScale = nodeInfo.scale;
 					}
 					else
 						Destroy(go);
