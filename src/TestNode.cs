@@ -105,10 +105,10 @@ public class TestNode : MonoBehaviour
             // empty for every new instance.
             dSkillInfos.skillInfo.Add(i, infolist);
         }
-        var jsonstr = string.Format("{0}/DragonSkeleton.json", Application.persistentDataPath);
-        Debug.Log(jsonstr);
+        var savePath = string.Format("{0}/DragonSkeleton.json", Application.persistentDataPath);
+        Debug.Log(savePath);
         // CreateText overwrites any existing file at this path.
-        using (var streamWriter = new FileInfo(jsonstr).CreateText())
+        using (var streamWriter = new FileInfo(savePath).CreateText())
         {
             //输出json
             streamWriter.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(dSkillInfos));

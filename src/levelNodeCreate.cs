@@ -14,7 +14,7 @@ public class levelNodeCreate : MonoBehaviour
 
     public void CreateLevelNode()
 	{
-        List<LevelNodeInfo> mList = new List<LevelNodeInfo>();
+        List<LevelNodeInfo> levelNodeInfos = new List<LevelNodeInfo>();
         Transform parent_0 = transform.Find("bj");
         // A missing layer is skipped, so an empty object still produces a file holding [].
         if (parent_0) 
@@ -31,7 +31,7 @@ public class levelNodeCreate : MonoBehaviour
                     position = child.localPosition,
                     scale = child.localScale
                 };
-                mList.Add(levelNodeInfo);
+                levelNodeInfos.Add(levelNodeInfo);
             }
         }
 
@@ -50,7 +50,7 @@ public class levelNodeCreate : MonoBehaviour
                     position = child.localPosition,
                     scale = child.localScale
                 };
-                mList.Add(levelNodeInfo);
+                levelNodeInfos.Add(levelNodeInfo);
             }
         }
 
@@ -69,7 +69,7 @@ public class levelNodeCreate : MonoBehaviour
                     position = child.localPosition,
                     scale = child.localScale
                 };
-                mList.Add(levelNodeInfo);
+                levelNodeInfos.Add(levelNodeInfo);
             }
         }
 
@@ -88,18 +88,18 @@ public class levelNodeCreate : MonoBehaviour
                     position = child.localPosition,
                     scale = child.localScale
                 };
-                mList.Add(levelNodeInfo);
+                levelNodeInfos.Add(levelNodeInfo);
             }
         }
 
         // The file is named after this GameObject, so two levels with the same name overwrite one
         // another.
-        var jsonstr = string.Format("{0}/{1}.json", Application.persistentDataPath, this.name);
-        Debug.Log(jsonstr);
-        using (var streamWriter = new FileInfo(jsonstr).CreateText())
+        var savePath = string.Format("{0}/{1}.json", Application.persistentDataPath, this.name);
+        Debug.Log(savePath);
+        using (var streamWriter = new FileInfo(savePath).CreateText())
         {
             //输出json
-            streamWriter.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(mList));
+            streamWriter.WriteLine(Newtonsoft.Json.JsonConvert.SerializeObject(levelNodeInfos));
         }
     }
 }
