@@ -18,14 +18,14 @@ public class TestTrigger : MonoBehaviour
     {
         // The rect is in local space, so adding the world position shifts it; any rotation or
         // scale on the target is not taken into account.
-        var a = other.gameObject.GetComponentInChildren<RectTransform>().rect;
-        var b = (Vector2)other.position;
+        var rect = other.gameObject.GetComponentInChildren<RectTransform>().rect;
+        var offset = (Vector2)other.position;
         List<Vector2> points = new List<Vector2>();
         // The corners are listed in order around the rectangle, which the polygon test needs.
-        points.Add(new Vector2(a.xMin + b.x, a.yMin + b.y));
-        points.Add(new Vector2(a.xMin + b.x, a.yMax + b.y));
-        points.Add(new Vector2(a.xMax + b.x, a.yMax + b.y));
-        points.Add(new Vector2(a.xMax + b.x, a.yMin + b.y));
+        points.Add(new Vector2(rect.xMin + offset.x, rect.yMin + offset.y));
+        points.Add(new Vector2(rect.xMin + offset.x, rect.yMax + offset.y));
+        points.Add(new Vector2(rect.xMax + offset.x, rect.yMax + offset.y));
+        points.Add(new Vector2(rect.xMax + offset.x, rect.yMin + offset.y));
 
         // Compares this object's local position against world-space corners, so the result only
         // means something when those spaces coincide.
