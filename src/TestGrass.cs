@@ -16,7 +16,7 @@ public class TestGrass : MonoBehaviour
         Material loaded;
         // If loading fails, mMaterial stays null and pressing A leaves the image on its default
         // material.
-        if (LoadHelper.LoadRes<Material>("Shader/GrassShake", "GrassShake", out loaded))
+        if (LoadHelper.LoadRes<Material>(Global.ShaderGSDirPath, "GrassShake", out loaded))
         {
             mMaterial = loaded;
         }
