@@ -44,15 +44,15 @@ namespace ValroVo.SceneObj
             else
             {
                 // Removed first so a pooled reuse on the same skeleton keeps a single handler.
-                mAnimation.AnimationState.Complete -= TrackEntryDelegate;
-                mAnimation.AnimationState.Complete += TrackEntryDelegate;
+                mAnimation.AnimationState.Complete -= OnAnimationComplete;
+                mAnimation.AnimationState.Complete += OnAnimationComplete;
             }
             // Bosses start invincible with thorns off; subclasses lift invincibility when ready.
             ResumeInvincibleState();
             CancelThornsState();
         }
 
-        protected virtual void TrackEntryDelegate(TrackEntry trackEntry)
+        protected virtual void OnAnimationComplete(TrackEntry trackEntry)
         {
         }
 

@@ -133,12 +133,12 @@ namespace ValroVo.SceneObj
             }
         }
 
-        protected override void TrackEntryDelegate(TrackEntry trackEntry)
+        protected override void OnAnimationComplete(TrackEntry trackEntry)
         {
             switch (trackEntry.Animation.Name)
             {
                 case "appear":
-                    Debug.LogFormat("{0}:TrackEntryDelegate {1}", GetType().Name,
+                    Debug.LogFormat("{0}:OnAnimationComplete {1}", GetType().Name,
                         trackEntry.Animation.Name);
                     AppearAnimationComplete();
                     break;

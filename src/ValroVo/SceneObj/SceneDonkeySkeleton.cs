@@ -133,7 +133,7 @@ namespace ValroVo.SceneObj
             OnJump();
         }
 
-        protected override void TrackEntryDelegate(TrackEntry trackEntry)
+        protected override void OnAnimationComplete(TrackEntry trackEntry)
         {
             switch (trackEntry.Animation.Name)
             {

@@ -195,7 +195,7 @@ namespace ValroVo.SceneObj
             TimerManager.ClearAll(eTimerName.BossDragonResumeThorns);
         }
 
-        protected override void TrackEntryDelegate(Spine.TrackEntry trackEntry)
+        protected override void OnAnimationComplete(Spine.TrackEntry trackEntry)
         {
             string animName = trackEntry.Animation.Name;
             switch (animName)
