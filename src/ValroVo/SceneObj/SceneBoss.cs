@@ -32,8 +32,7 @@ namespace ValroVo.SceneObj
             mStageHps.Clear();
             for (int i = 0; i < config.stageHp.Count; i++)
             {
-                var fstageHp = config.stageHp[i];
-                 mStageHps.Add(fstageHp);
+                mStageHps.Add(config.stageHp[i]);
             }
             // SpineNode must be assigned in the inspector, or this throws.
             mAnimation = SpineNode.GetComponent<SkeletonGraphic>();
