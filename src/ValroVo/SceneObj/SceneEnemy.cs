@@ -186,12 +186,12 @@ namespace ValroVo.SceneObj
         private void InitHitEffect()
         {
             var user = Singleton<StorageManager>.Instance.GetStorageData();
-            var coin = Singleton<ConfigManager>.Instance.GetConfig().o_config_effect_map;
+            var effectMap = Singleton<ConfigManager>.Instance.GetConfig().o_config_effect_map;
             // The hit effect follows the hit effect the player has selected in storage; if it is
             // not in the map, mEffectHit stays null.
-            if (coin.TryGetValue(user.CurrentHitEffect, out var t))
+            if (effectMap.TryGetValue(user.CurrentHitEffect, out var effect))
             {
-                if (LoadHelper.LoadRes<GameObject>(Global.RoleEffectDirPath, t.resName, out GameObject go))
+                if (LoadHelper.LoadRes<GameObject>(Global.RoleEffectDirPath, effect.resName, out GameObject go))
                 {
                     GameObject effectgo = GameObject.Instantiate(go);
                     effectgo.transform.SetParent(this.transform, false);
