@@ -231,10 +231,10 @@ namespace ValroVo.SceneObj
         private void OnSoldierDie(params object[] args)
         {
             Debug.LogFormat("{0}:OnSoldierDie", GetType().Name);
-            var mole = (int) args[0];
-            if (mSoldierIds.Contains(mole))
+            var enemyKey = (int) args[0];
+            if (mSoldierIds.Contains(enemyKey))
             {
-                mSoldierIds.Remove(mole);
+                mSoldierIds.Remove(enemyKey);
                 // The chase begins only when the last tracked soldier has died.
                 if (mSoldierIds.Count == 0) OnSoldierAllDie();
             }
