@@ -306,7 +306,7 @@ namespace ValroVo.SceneObj
 
         private void OnCheckBomb(params object[] param)
         {
-            var flag = false;
+            var bombReached = false;
             foreach (var bomb in mBombs)
             {
                 if (bomb == null)
@@ -319,7 +319,7 @@ namespace ValroVo.SceneObj
                     TimerManager.Clear(eTimerName.BossBrownSharkCheckPlayer, OnCheckPlayer);
                     TimerManager.Clear(eTimerName.BossBrownSharkCheckBomb, OnCheckBomb);
                     transform.DOKill();
-                    flag = true;
+                    bombReached = true;
                     PlayAnimationAppear();
                     mAttackFlag = true;
                 }
@@ -327,7 +327,7 @@ namespace ValroVo.SceneObj
 
             // Bombs are cleared after the loop, so mBombs is not changed while the foreach is
             // walking it.
-            if (flag)
+            if (bombReached)
                 ClearAllBombs();
         }
 
