@@ -274,13 +274,13 @@ namespace ValroVo.SceneObj
 
         private void OnTrackPlayer(params object[] param)
         {
-            var src = Singleton<FightManager>.Instance.CurrentHero.transform.localPosition;
-            var des = src - transform.localPosition;
+            var target = Singleton<FightManager>.Instance.CurrentHero.transform.localPosition;
+            var offset = target - transform.localPosition;
             // The duration is scaled by distance to give a steady speed of about 360 units per
             // second. Example: 720 units away takes a 2 s tween. A new tween replaces the last one
             // every 200 ms.
             transform.DOKill();
-            transform.DOLocalMove(src, des.magnitude / 360);
+            transform.DOLocalMove(target, offset.magnitude / 360);
         }
 
         private void OnCheckPlayer(params object[] param)
