@@ -178,9 +178,9 @@ namespace ValroVo.SceneObj
                 }
                 else if (info.type == BSCallInfoType.Bomb)
                 {
-                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var obj))
+                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var prefab))
                     {
-                        var itemObj = Instantiate(obj);
+                        var itemObj = Instantiate(prefab);
                         var bomb = itemObj.GetComponent<SceneSharkBomb>();
                         bomb.OnInit();
                         Singleton<FightManager>.Instance.AddItem(bomb);
@@ -254,9 +254,9 @@ namespace ValroVo.SceneObj
             tween.onComplete = delegate
             {
                 for (var i = 0; i < skillInfos.bombPositions.Count; i++)
-                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var obj))
+                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var prefab))
                     {
-                        var itemObj = Instantiate(obj);
+                        var itemObj = Instantiate(prefab);
                         var bomb = itemObj.GetComponent<SceneSharkBomb>();
                         bomb.OnInit();
                         Singleton<FightManager>.Instance.AddItem(bomb);
