@@ -271,8 +271,8 @@ namespace ValroVo.SceneObj
         private void MoveToAttackPoint(TweenCallback callback)
         {
             // Half the screen height; the boss stops 400 units below that.
-            float bottomY = GameMath.GetRealSize().y / 2;
-            float moveY = bottomY - 400;
+            float topY = GameMath.GetRealSize().y / 2;
+            float moveY = topY - 400;
 
             TweenerCore<Vector3, Vector3, VectorOptions> tween = transform.DOLocalMoveY(moveY, 1);
             tween.SetEase(Ease.Linear);
