@@ -840,7 +840,7 @@ namespace ValroVo.SceneObj
                 mMoveTweenSeq = null;
             }
 
-            Tweener tweenerReady = transform.DOLocalMove(ReadyPosition, 0.01f, false)
+            transform.DOLocalMove(ReadyPosition, 0.01f, false)
                .SetUpdate(UpdateType.Normal, false)
                .SetEase(Ease.Linear);
         }
