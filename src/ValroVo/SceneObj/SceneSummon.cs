@@ -96,8 +96,8 @@ namespace ValroVo.SceneObj
             foreach (AutoConfig.oMonsterInfo lMonsterInfo in lGroupInfo.MonsterInfos)
             {
                 int lMonsterInfoId = lMonsterInfo._id;
-                Vector2 lPoistion = new Vector2(lMonsterInfo._x, lMonsterInfo._y);
-                FightManager.Instance.CreateEnemyHelper(mGroupIndex, lMonsterInfoId, lPoistion);
+                Vector2 lPosition = new Vector2(lMonsterInfo._x, lMonsterInfo._y);
+                FightManager.Instance.CreateEnemyHelper(mGroupIndex, lMonsterInfoId, lPosition);
             }
         }
 
