@@ -15,8 +15,7 @@ namespace ValroVo.SceneObj
             mEntityName = "Darts";
             // One 360-degree spin lasting half a second; FastBeyond360 makes it turn the full
             // circle instead of treating 360 as no rotation.
-            transform.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.FastBeyond360)
-                ;
+            transform.DOLocalRotate(new Vector3(0, 0, 360), 0.5f, RotateMode.FastBeyond360);
         }
 
         public void Update()
