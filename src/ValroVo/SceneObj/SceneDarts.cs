@@ -26,10 +26,10 @@ namespace ValroVo.SceneObj
                 return;
             }
 
-            var hashTable = Singleton<FightManager>.Instance.Enemys;
-            foreach (var KV in hashTable)
+            var enemies = Singleton<FightManager>.Instance.Enemys;
+            foreach (var kv in enemies)
             {
-                var enemy = KV.Value;
+                var enemy = kv.Value;
                 //跳过已死亡的敌人
                 if (!enemy.Alive)
                 {
