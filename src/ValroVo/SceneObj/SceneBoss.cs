@@ -32,8 +32,7 @@ namespace ValroVo.SceneObj
             mStageHps.Clear();
             for (int i = 0; i < config.stageHp.Count; i++)
             {
-                var fstageHp = config.stageHp[i];
-                 mStageHps.Add(fstageHp);
+                mStageHps.Add(config.stageHp[i]);
             }
             // SpineNode must be assigned in the inspector, or this throws.
             mAnimation = SpineNode.GetComponent<SkeletonGraphic>();
@@ -44,15 +43,15 @@ namespace ValroVo.SceneObj
             else
             {
                 // Removed first so a pooled reuse on the same skeleton keeps a single handler.
-                mAnimation.AnimationState.Complete -= TrackEntryDelegate;
-                mAnimation.AnimationState.Complete += TrackEntryDelegate;
+                mAnimation.AnimationState.Complete -= OnAnimationComplete;
+                mAnimation.AnimationState.Complete += OnAnimationComplete;
             }
             // Bosses start invincible with thorns off; subclasses lift invincibility when ready.
             ResumeInvincibleState();
             CancelThornsState();
         }
 
-        protected virtual void TrackEntryDelegate(TrackEntry trackEntry)
+        protected virtual void OnAnimationComplete(TrackEntry trackEntry)
         {
         }
 

@@ -133,12 +133,12 @@ namespace ValroVo.SceneObj
             }
         }
 
-        protected override void TrackEntryDelegate(TrackEntry trackEntry)
+        protected override void OnAnimationComplete(TrackEntry trackEntry)
         {
             switch (trackEntry.Animation.Name)
             {
                 case "appear":
-                    Debug.LogFormat("{0}:TrackEntryDelegate {1}", GetType().Name,
+                    Debug.LogFormat("{0}:OnAnimationComplete {1}", GetType().Name,
                         trackEntry.Animation.Name);
                     AppearAnimationComplete();
                     break;
@@ -178,9 +178,9 @@ namespace ValroVo.SceneObj
                 }
                 else if (info.type == BSCallInfoType.Bomb)
                 {
-                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var obj))
+                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var prefab))
                     {
-                        var itemObj = Instantiate(obj);
+                        var itemObj = Instantiate(prefab);
                         var bomb = itemObj.GetComponent<SceneSharkBomb>();
                         bomb.OnInit();
                         Singleton<FightManager>.Instance.AddItem(bomb);
@@ -231,10 +231,10 @@ namespace ValroVo.SceneObj
         private void OnSoldierDie(params object[] args)
         {
             Debug.LogFormat("{0}:OnSoldierDie", GetType().Name);
-            var mole = (int) args[0];
-            if (mSoldierIds.Contains(mole))
+            var enemyKey = (int) args[0];
+            if (mSoldierIds.Contains(enemyKey))
             {
-                mSoldierIds.Remove(mole);
+                mSoldierIds.Remove(enemyKey);
                 // The chase begins only when the last tracked soldier has died.
                 if (mSoldierIds.Count == 0) OnSoldierAllDie();
             }
@@ -254,9 +254,9 @@ namespace ValroVo.SceneObj
             tween.onComplete = delegate
             {
                 for (var i = 0; i < skillInfos.bombPositions.Count; i++)
-                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var obj))
+                    if (LoadHelper.LoadRes<GameObject>(Global.ItemDirPath, "Bomb", out var prefab))
                     {
-                        var itemObj = Instantiate(obj);
+                        var itemObj = Instantiate(prefab);
                         var bomb = itemObj.GetComponent<SceneSharkBomb>();
                         bomb.OnInit();
                         Singleton<FightManager>.Instance.AddItem(bomb);
@@ -274,13 +274,13 @@ namespace ValroVo.SceneObj
 
         private void OnTrackPlayer(params object[] param)
         {
-            var src = Singleton<FightManager>.Instance.CurrentHero.transform.localPosition;
-            var des = src - transform.localPosition;
+            var target = Singleton<FightManager>.Instance.CurrentHero.transform.localPosition;
+            var offset = target - transform.localPosition;
             // The duration is scaled by distance to give a steady speed of about 360 units per
             // second. Example: 720 units away takes a 2 s tween. A new tween replaces the last one
             // every 200 ms.
             transform.DOKill();
-            transform.DOLocalMove(src, des.magnitude / 360);
+            transform.DOLocalMove(target, offset.magnitude / 360);
         }
 
         private void OnCheckPlayer(params object[] param)
@@ -306,7 +306,7 @@ namespace ValroVo.SceneObj
 
         private void OnCheckBomb(params object[] param)
         {
-            var flag = false;
+            var bombReached = false;
             foreach (var bomb in mBombs)
             {
                 if (bomb == null)
@@ -319,7 +319,7 @@ namespace ValroVo.SceneObj
                     TimerManager.Clear(eTimerName.BossBrownSharkCheckPlayer, OnCheckPlayer);
                     TimerManager.Clear(eTimerName.BossBrownSharkCheckBomb, OnCheckBomb);
                     transform.DOKill();
-                    flag = true;
+                    bombReached = true;
                     PlayAnimationAppear();
                     mAttackFlag = true;
                 }
@@ -327,7 +327,7 @@ namespace ValroVo.SceneObj
 
             // Bombs are cleared after the loop, so mBombs is not changed while the foreach is
             // walking it.
-            if (flag)
+            if (bombReached)
                 ClearAllBombs();
         }
 
