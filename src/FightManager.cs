@@ -376,12 +376,12 @@ public class FightManager : Singleton<FightManager>
     /// <summary>
     /// 获取Enemy
     /// </summary>
-    /// <param name="id"></param>
+    /// <param name="key"></param>
     /// <param name="se"></param>
     /// <returns></returns>
-    public bool GetEnemy(int id, out SceneEnemy se)
+    public bool GetEnemy(int key, out SceneEnemy se)
     {
-        return mEnemys.TryGetValue(id, out se);
+        return mEnemys.TryGetValue(key, out se);
     }
     /// <summary>
     /// 创建辅助方法, 带有召唤阵

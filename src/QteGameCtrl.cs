@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 public class QteGameCtrl : Singleton<QteGameCtrl>
 {
-    private int mEnemyId;
+    private int mEnemyKey;
 
     private bool mInQteGame;
 
@@ -17,9 +17,9 @@ public class QteGameCtrl : Singleton<QteGameCtrl>
         get { return mInQteGame; }
     }
 
-    public void OpenQteGameView(int id)
+    public void OpenQteGameView(int enemyKey)
     {
-        mEnemyId = id;
+        mEnemyKey = enemyKey;
         mInQteGame = true;
         // Levels 1 to 5 each use a fixed mini-game. Any other level picks one at random.
         switch (Singleton<GameManager>.Instance.CurrentLevel)
@@ -41,9 +41,9 @@ public class QteGameCtrl : Singleton<QteGameCtrl>
                 break;
             default:
             {
-                // Random.Range with integer arguments excludes the maximum, so this picks an enum
-                // value from 3 to 7. That range must match the values of the five QTE view names.
-                switch ((EUIName) Random.Range(3, 8))
+                // Random.Range with integer arguments excludes the maximum, so this picks one of the
+                // five QTE view names, which stand next to each other in EUIName.
+                switch ((EUIName) Random.Range((int)EUIName.QteGameClickView, (int)EUIName.QteGameNumView + 1))
                 {
                     case EUIName.QteGameClickView:
                         Singleton<UIManager>.Instance.ShowLayer<QteGameClickView>(EUIName.QteGameClickView);
@@ -74,7 +74,7 @@ public class QteGameCtrl : Singleton<QteGameCtrl>
         Singleton<GameManager>.Instance.OnGameResume();
         mInQteGame = false;
         SceneEnemy sceneEnemy;
-        if (!Singleton<FightManager>.Instance.GetEnemy(mEnemyId, out sceneEnemy))
+        if (!Singleton<FightManager>.Instance.GetEnemy(mEnemyKey, out sceneEnemy))
         {
             return;
         }
