@@ -309,7 +309,7 @@ public class FightManager : Singleton<FightManager>
     // 召唤怪物
     private SceneEnemy mSummon;
     
-    private bool mPerfactKill = true;                   // 完美击杀
+    private bool mPerfectKill = true;                   // 完美击杀
     private int mMultiKillNum;                          // 连杀计数
     private readonly int MultiKillTime = 1000;          // 连杀间隔时间 毫秒
     private long mMultiInterrupt;                       // 连杀间隔，这个时间内没有击杀怪物，连杀终止
@@ -618,7 +618,7 @@ public class FightManager : Singleton<FightManager>
             // The first kill of a new streak restarts the perfect-wave check.
             if (mMultiKillNum == 0)
             {
-                mPerfactKill = true;
+                mPerfectKill = true;
             }
             
             mKillSoul += soul;
@@ -629,7 +629,7 @@ public class FightManager : Singleton<FightManager>
             // a bonus.
             if (se.EnemyType != AutoConfig.eEnemyType.Giant && mWaveEnemys[se.GroupId].Count == 0)
             {
-                if (mPerfactKill)
+                if (mPerfectKill)
                 {
                     // 完美击杀
                     Singleton<GameManager>.Instance.AddFbSoul(mKillSoul);
@@ -639,7 +639,7 @@ public class FightManager : Singleton<FightManager>
                 }
                 mKillSoul = 0;
                 // 完美击杀结束, 下一波继续生效
-                mPerfactKill = true;
+                mPerfectKill = true;
             }
             else if(mMultiKillNum > 0)
             {
@@ -767,7 +767,7 @@ public class FightManager : Singleton<FightManager>
         }
 
         mMultiKillNum = 0;
-        mPerfactKill = false;
+        mPerfectKill = false;
     }
 
     #endregion

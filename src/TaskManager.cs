@@ -7,7 +7,7 @@ public class TaskManager : Singleton<TaskManager>
 {
     private readonly List<o_config_task> mKillMonsterTasks = new List<o_config_task>();
     private readonly List<o_config_task> mBombKillTasks = new List<o_config_task>();
-    private readonly List<o_config_task> mPrefectTasks = new List<o_config_task>();
+    private readonly List<o_config_task> mPerfectTasks = new List<o_config_task>();
     private readonly List<o_config_task> mStarTasks = new List<o_config_task>();
 
     public void OnStart()
@@ -30,7 +30,7 @@ public class TaskManager : Singleton<TaskManager>
                     break;
                 case eTaskType.Perfect:
                 {
-                    mPrefectTasks.Add(config);
+                    mPerfectTasks.Add(config);
                 }
                     break;
                 case eTaskType.Star:
@@ -125,7 +125,7 @@ public class TaskManager : Singleton<TaskManager>
     private void OnFbPerfectKill(object[] args)
     {
         var storageData = Singleton<StorageManager>.Instance.GetStorageData();
-        foreach (var config in mPrefectTasks)
+        foreach (var config in mPerfectTasks)
         {
             AchieveStateInfo achieveStateInfo;
             if (GetAchieveStateInfo(config.id, out achieveStateInfo))
