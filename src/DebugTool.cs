@@ -20,13 +20,12 @@ public class DebugTool : Singleton<DebugTool>
         mOpenKeys.Add(key);
         if (mOpenKeys.Count == 4)
         {
-            int[] datas = mOpenKeys.ToArray();
             int result = 0;
             // The digit at index i is weighted by 10^i, so the first key entered is the ones
             // digit: keys 2,3,3,2 give 2 + 30 + 300 + 2000 = 2332.
-            for(int i = datas.Length - 1; i >= 0; i--)
+            for(int i = mOpenKeys.Count - 1; i >= 0; i--)
             {
-                result += datas[i] * (int)Mathf.Pow(10, i);
+                result += mOpenKeys[i] * (int)Mathf.Pow(10, i);
             }
             if(result == OpenKey)
             {

@@ -75,7 +75,7 @@ public class FightManager : Singleton<FightManager>
         foreach (var t in mSceneEntitys)
         {
             if (t)
-                t.transform.SetSiblingIndex(size--);
+                t.SetSiblingIndex(size--);
         }
     }
     private int SortEntitys(Transform x, Transform y)
@@ -83,7 +83,7 @@ public class FightManager : Singleton<FightManager>
         if (x == null || y == null) return 0;
         // Flooring the difference means y values within less than one unit can compare as equal. A
         // pair with a null compares equal.
-        return Mathf.FloorToInt(x.transform.localPosition.y - y.transform.localPosition.y);
+        return Mathf.FloorToInt(x.localPosition.y - y.localPosition.y);
     }
     
     // 清除 Decorate
@@ -666,8 +666,7 @@ public class FightManager : Singleton<FightManager>
     /// <param name="se"></param>
     public void KillBoss(SceneEnemy se)
     {
-        int soul = se.Soul;
-        Singleton<GameManager>.Instance.AddFbSoul(soul);
+        Singleton<GameManager>.Instance.AddFbSoul(se.Soul);
     }
 
     /// <summary>

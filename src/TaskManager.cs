@@ -57,11 +57,9 @@ public class TaskManager : Singleton<TaskManager>
             return true;
         }
         // Creates and saves an empty record on first access, so this method always returns true.
-        var info = new AchieveStateInfo() {id = id, currentNum = 0, obtain = false};
-        storageData.AchieveStateInfos.Add(id, info);
+        achieveStateInfo = new AchieveStateInfo() {id = id, currentNum = 0, obtain = false};
+        storageData.AchieveStateInfos.Add(id, achieveStateInfo);
         Singleton<StorageManager>.Instance.DataChange = true;
-
-        achieveStateInfo = info;
 
         return true;
     }
