@@ -127,7 +127,7 @@ public class GuideCtrl : Singleton<GuideCtrl>
 
     private void GuideEnemyAppear()
     {
-        SceneEnemy _enemy = Singleton<FightManager>.Instance.CreateGuideEnemy(0, GuideEnemyId, new Vector2(0f, 0f));
+        SceneEnemy _enemy = Singleton<FightManager>.Instance.CreateGuideEnemy(0, GuideEnemyId, Vector2.zero);
         // The key is added before the null check on the enemy, so a null enemy would throw here
         // first.
         mEnemyDeadCallbacks.Add(_enemy.SceneObjKey, SecondWaveAppear);
@@ -171,7 +171,7 @@ public class GuideCtrl : Singleton<GuideCtrl>
         Singleton<DataPointCtrl>.Instance.SendGuideEvent("第一步");
         // Two enemies start above and run down to y = 0 in one second; only the first tween shows
         // the hint finger, so it appears once.
-        Vector2[] positions = { new Vector3(-300, 400), new Vector2(300, 400) };
+        Vector2[] positions = { new Vector2(-300, 400), new Vector2(300, 400) };
         for(int i = 0; i < positions.Length; i++)
         {
             Vector2 _position = positions[i];
@@ -208,7 +208,7 @@ public class GuideCtrl : Singleton<GuideCtrl>
         Singleton<DataPointCtrl>.Instance.SendGuideEvent("第二步");
         // Five enemies spread 140 apart from -280 to 280, all sharing AllClear so the level ends
         // only when the last one dies.
-        Vector2[] positions = { new Vector3(-280, 600), new Vector2(-140, 600), new Vector2(0, 600), new Vector2(140, 600), new Vector2(280, 600) };
+        Vector2[] positions = { new Vector2(-280, 600), new Vector2(-140, 600), new Vector2(0, 600), new Vector2(140, 600), new Vector2(280, 600) };
         for (int i = 0; i < positions.Length; i++)
         {
             Vector2 _position = positions[i];
