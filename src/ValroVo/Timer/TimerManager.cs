@@ -79,7 +79,7 @@ namespace ValroVo.Timer
             mLastTime = TimeUtils.Now;
             mPool = new Stack<TimerHandler>();
             mHandleIndexMap = new Dictionary<int, uint>();
-            mMid = (uint)0;
+            mMid = 0;
         }
 
         /// <summary>
@@ -360,9 +360,8 @@ namespace ValroVo.Timer
             // they still own their key) and go back to the pool.
             var handlers = new List<TimerHandler>();
             var originHandlerArr = mHandlerList.ToArray();
-            foreach (var o in originHandlerArr)
+            foreach (var timer in originHandlerArr)
             {
-                var timer = o;
                 if (timer != null && timer.method != null)
                 {
                     handlers.Add(timer);

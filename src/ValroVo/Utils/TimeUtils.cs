@@ -53,7 +53,7 @@ namespace ValroVo.Utils
             // time is in seconds; 3725 gives 01:02:05. Hours are not wrapped at 24.
             int h = time / 3600;
             int m = (time - h * 3600) / 60;
-            int s = (int)(time % 60);
+            int s = time % 60;
             string hTmp = h < 10 ? "0" + h.ToString() : h.ToString();
             string mTmp = m < 10 ? "0" + m.ToString() : m.ToString();
             string sTmp = s < 10 ? "0" + s.ToString() : s.ToString();
