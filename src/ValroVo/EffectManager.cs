@@ -18,13 +18,13 @@ namespace ValroVo
         public GameObject PlayEffect(EEffectName name)
         {
             if (!LoadHelper.LoadRes(Global.EffectScreenDirPath, Enum.GetName(typeof(EEffectName), name),
-                out GameObject obj))
+                out GameObject prefab))
             {
                 Debug.LogErrorFormat("{0}:PlayEffect. effect not found:{1}", GetType().Name, name);
                 return null;
             }
 
-            var effect = Object.Instantiate(obj);
+            var effect = Object.Instantiate(prefab);
             effect.transform.SetParent(Singleton<WorldManager>.Instance.WorldNode, false);
             mEffects.Add(effect);
             return effect;

@@ -36,15 +36,15 @@ namespace ValroVo
 
         public Pool<T> GetPool<T>(EPoolType type) where T : PoolObject, new ()
         {
-            object obj;
-            if (!mPoolMap.TryGetValue(type, out obj))
+            object pool;
+            if (!mPoolMap.TryGetValue(type, out pool))
             {
                 return null;
             }
 
             // Throws InvalidCastException if T does not match the type the pool was registered
             // with.
-            return (Pool<T>) obj;
+            return (Pool<T>) pool;
         }
 
     }
