@@ -839,12 +839,12 @@ namespace ValroVo
 				if (Singleton<FightManager>.Instance.IsAllEnemyClear())
 				{
 					// 存在是否可以滑动的提示特效
-					bool mEnemyAllDie = false;
+					bool waveChangeShown = false;
 					if (Singleton<UIManager>.Instance.GetLayer(EUIName.BattleView, out BattleView battleView))
 					{
-						mEnemyAllDie = battleView.ReviveRole();
+						waveChangeShown = battleView.ReviveRole();
 					}
-					if (!mEnemyAllDie)
+					if (!waveChangeShown)
 					{
 						InitWave(); 
 					}
