@@ -207,7 +207,7 @@ namespace ValroVo.Utils
             Vector2 position = Vector2.zero;
             // Picks one of four edges; the casts below assume EDir values 0 to 3 are Up, Down,
             // Left and Right in some order.
-            int dir = Random.Range(0, 4);
+            int dir = Random.Range(0, (int)EDir.Count);
             var realSize = GetRealSize();
             float width = realSize.x;
             float height = realSize.y;
