@@ -83,8 +83,8 @@ namespace ValroVo
 		/// </summary>
 		private readonly float GamePauseOnceTimeScale = 0.1f;
 		/// <summary>
-		/// Milliseconds of slow-down for OnGamePauseOnce; the timer is created with the same flag
-		/// as other UI-time timers, so it still ends while the game is slowed.
+		/// Milliseconds of slow-down for OnGamePauseOnce; timers count real time, not Time.timeScale,
+		/// so it still ends while the game is slowed.
 		/// </summary>
 		private readonly uint GamePauseOnceTime = 300;
 		/// <summary>

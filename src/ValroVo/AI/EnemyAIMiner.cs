@@ -16,8 +16,8 @@ namespace ValroVo.AI
 
         public EnemyAIMiner(SceneEnemy enemy) : base(enemy)
         {
-            // Durations are seconds times Global.SecondFrame, e.g. 3 seconds at 30 frames per
-            // second gives 90 frames.
+            // Durations are seconds times Global.SecondFrame, e.g. 3 seconds at 60 frames per
+            // second gives 180 frames.
             RunFrame = RunTime * Global.SecondFrame;
             UndergroundFrame = UndergroundTime * Global.SecondFrame;
             mCurFrame = 0;
