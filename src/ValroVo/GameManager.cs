@@ -83,8 +83,8 @@ namespace ValroVo
 		/// </summary>
 		private readonly float GamePauseOnceTimeScale = 0.1f;
 		/// <summary>
-		/// Milliseconds of slow-down for OnGamePauseOnce; the timer is created with the same flag
-		/// as other UI-time timers, so it still ends while the game is slowed.
+		/// Milliseconds of slow-down for OnGamePauseOnce; timers count real time, not Time.timeScale,
+		/// so it still ends while the game is slowed.
 		/// </summary>
 		private readonly uint GamePauseOnceTime = 300;
 		/// <summary>
@@ -839,12 +839,12 @@ namespace ValroVo
 				if (Singleton<FightManager>.Instance.IsAllEnemyClear())
 				{
 					// 存在是否可以滑动的提示特效
-					bool mEnemyAllDie = false;
+					bool waveChangeShown = false;
 					if (Singleton<UIManager>.Instance.GetLayer(EUIName.BattleView, out BattleView battleView))
 					{
-						mEnemyAllDie = battleView.ReviveRole();
+						waveChangeShown = battleView.ReviveRole();
 					}
-					if (!mEnemyAllDie)
+					if (!waveChangeShown)
 					{
 						InitWave(); 
 					}
